@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; nothing here uses it.
+/// </summary>
+public class GameCenterHandler : MonoBehaviour {
+}
