@@ -1,0 +1,82 @@
+// Stand-in for the NGUI UI plugin: NGUITools (child objects, layers, sound), Localization (no
+// table is shipped, so a key stands for itself) and EventDelegate's callback type.
+using UnityEngine;
+
+public static class NGUITools
+{
+	static AudioSource audioSource;
+
+	public static float soundVolume = 1f;
+
+	/// <summary>A new empty child of parent, placed at the parent's origin on the parent's layer.</summary>
+	public static GameObject AddChild(GameObject parent)
+	{
+		return Attach(parent, new GameObject());
+	}
+
+	/// <summary>A clone of prefab under parent: local position zero, scale one, the parent's layer.</summary>
+	public static GameObject AddChild(GameObject parent, GameObject prefab)
+	{
+		return Attach(parent, (GameObject)Object.Instantiate(prefab));
+	}
+
+	static GameObject Attach(GameObject parent, GameObject go)
+	{
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+			go.layer = parent.layer;
+		}
+		go.transform.localPosition = Vector3.zero;
+		go.transform.localRotation = Quaternion.identity;
+		go.transform.localScale = Vector3.one;
+		return go;
+	}
+
+	/// <summary>Sets the layer of go and of all its children.</summary>
+	public static void SetLayer(GameObject go, int layer)
+	{
+		go.layer = layer;
+		foreach (Transform child in go.transform)
+		{
+			SetLayer(child.gameObject, layer);
+		}
+	}
+
+	/// <summary>Plays clip at soundVolume on a shared source; nothing (null) when muted.</summary>
+	public static AudioSource PlaySound(AudioClip clip)
+	{
+		if (clip == null || soundVolume < 0.01f) return null;
+		if (audioSource == null)
+		{
+			GameObject go = new GameObject("NGUI Sound");
+			Object.DontDestroyOnLoad(go);
+			audioSource = go.AddComponent<AudioSource>();
+		}
+		audioSource.clip = clip;
+		audioSource.volume = soundVolume;
+		audioSource.Play();
+		return audioSource;
+	}
+}
+
+public static class Localization
+{
+	/// <summary>The chosen language, kept in PlayerPrefs "Language".</summary>
+	public static string language
+	{
+		get { return PlayerPrefs.GetString("Language", "English"); }
+		set { PlayerPrefs.SetString("Language", value); }
+	}
+
+	/// <summary>The text for key; with no table loaded, the key itself.</summary>
+	public static string Get(string key)
+	{
+		return key;
+	}
+}
+
+public class EventDelegate
+{
+	public delegate void Callback();
+}
