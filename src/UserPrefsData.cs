@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The saved form of UserPrefs: its counters as key and value pairs.
+/// </summary>
+[System.Serializable]
+public class UserPrefsData
+{
+	public string name = string.Empty;
+	public List<StringPairInt> ints = new List<StringPairInt>();
+}
