@@ -326,7 +326,7 @@ public class RoleMenu : UIMenu {
 		};
 	}
 
-	public void ForceClose(GameObject go) {
+	public void ForceClose(GameObject go = null) {
 		this.OnBack();
 
 		if (skillListMenu.showed) {
