@@ -128,7 +128,7 @@ public class BattleInputHadler : MonoBehaviour {
 		Instance = this;
 		finished = true;
 		SkillGesturesHandler.drawGesture = CheckResult;
-		SkillGesturesHandler.drawGestureTimeUp = HandleInputEnd;
+		SkillGesturesHandler.drawGestureTimeUp = Type3InputTimeUp;
 		SkillGesturesHandler.forceEndDrawGesture = SetDmgScaleAndEndInput;
 
 		SkillSwipeHandler.swipeTimeUp = Type2InputTimeUp;

@@ -412,9 +412,6 @@ public class BattleManager : MonoSingleton<BattleManager> {
                     {
                         // The skill level comes from skillList at the same index as the skill id.
                         dmg = leftSkill.CalculateDamange(leftProfile.skillList[applySkillId].val, leftProfile.damage, rightProfile.defence);
-                        // Spreads the skill's total across its hits. For example, 90 over
-                        // attackTurns 3 deals round(30) per combo.
-                        if (leftSkill.attackTurns > 0) dmg = Mathf.RoundToInt(1f * dmg / leftSkill.attackTurns);
                         SkillInputDmgAffect(ref dmg);
                         // The floor is applied before and after Magic so a hit never shows 0
                         // damage.
@@ -610,6 +607,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
         for (int i = 0, max = temp.Count; i < max; i++)
         {
             buff = temp[i].buff;
+            // A skill's entries share one clone (one per event): its events count once.
+            if (temp.FindIndex(b => b.buff == buff) < i) continue;
             events = buff.skillEndEvents;
 
             for (int j = 0, max2 = events.Count; j < max2; j++)
@@ -1093,6 +1092,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         for (int i = 0, max = temp.Count; i < max; i++)
         {
             if (temp[i].fx != null && temp[i].fx.name.Contains("offsetDmg")) continue;
+            if (temp.FindIndex(b => b.buff == temp[i].buff) < i) continue;
             temp[i].buff.attackTurns -= 1;
         }
     }
@@ -1259,7 +1259,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         switch (bossName)
         {
-            case "mingbing3":
+            case "minbing3":
                 MonoSingleton<UserManager>.Instance.GetAchievement(AchievementType.journeyon);
                 break;
             case "tulong":
