@@ -62,7 +62,7 @@ public class BattleController2 : MonoBehaviour
 		
 		// When skipping from the player's turn, the monster's coming counterattack is counted
 		// first.
-		if(inPlayerTurn)	p_dere += m_atk - p_def;
+		if(inPlayerTurn)	p_dere += Mathf.Max(0, m_atk - p_def);
 
 		// Assumes the player's attack beats the monster's defence; if it doesn't, m_hp never falls
 		// and the loop never ends.
@@ -70,9 +70,9 @@ public class BattleController2 : MonoBehaviour
 		{
 			m_hp -= p_atk - m_def;
 			if(m_hp <= 0)	break;	
-			// Unlike the turn-by-turn path, these hits are not clamped at zero and the total is
-			// not capped at the player's HP.
-			p_dere += m_atk - p_def;	
+			// As in the turn-by-turn path, a hit is never below zero; the total is not capped at
+			// the player's HP.
+			p_dere += Mathf.Max(0, m_atk - p_def);	
 		}
 
 		g2.UpdateProperty(ClassicModeProperties.HP, -p_dere);
