@@ -164,7 +164,7 @@ namespace Player
 			}
 			else
 			{
-				o = (Object)Activator.CreateInstance(type);
+				o = type == typeof(AudioClip) ? new AudioClip(name) : (Object)Activator.CreateInstance(type);
 				o.name = name;
 			}
 			placeholders[key] = o;

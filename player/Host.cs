@@ -127,8 +127,9 @@ namespace Player
 		/// </summary>
 		static string Click(string name)
 		{
+			// Clones match with or without their "(Clone)" suffix, e.g. "area2/PowerBtn".
 			List<GameObject> found = Object.FindObjectsOfType<Transform>()
-				.Where(t => t.name == name || Path(t).EndsWith("/" + name) || Path(t) == name)
+				.Where(t => new[] { Path(t), Path(t).Replace("(Clone)", "") }.Any(p => p == name || p.EndsWith("/" + name)))
 				.Select(t => t.gameObject).ToList();
 			List<GameObject> reachable = found.Where(Clickable).ToList();
 			if (found.Count == 0)
@@ -156,7 +157,7 @@ namespace Player
 					sb.AppendLine(Path(label.transform) + ": " + label.text);
 				}
 			}
-			if (GlobalManager.mapMgr != null && MapData.current != null && GlobalManager.mover != null)
+			if (GlobalManager.mapMgr != null && MapData.current != null && GlobalManager.mover != null && GlobalManager.mapMgr.mapRoot.activeInHierarchy)
 			{
 				AStar.Node hero = GlobalManager.mover.current;
 				sb.AppendLine("floor " + MapData.current.key + " (@ hero, # wall, D door, I item, M monster, S stairs, N npc, E event; click Tile_x_y):");

@@ -21,6 +21,11 @@ namespace Player
 					Console.WriteLine(output);
 				}
 			}
+			// The end of input leaves the game as a phone leaves an app: paused, then gone.
+			if (!Engine.quitRequested)
+			{
+				Engine.Pause(true);
+			}
 		}
 	}
 }

@@ -38,6 +38,8 @@ public class UIGetAward : MonoSingleton<UIGetAward>
 	public void PlayIt(List<AwardPartInfo> awards, Callback onFinished)
 	{
 		this.onFinished = onFinished;
+		// Shown first: the slots' labels are found only while they are active.
+		rootGo.SetActive(true);
 		for (int i = 0; i < slots.Count; i++)
 		{
 			slots[i].gameObject.SetActive(i < awards.Count);
@@ -47,6 +49,5 @@ public class UIGetAward : MonoSingleton<UIGetAward>
 				slots[i].GetComponentInChildren<UILabel>().text = awards[i].info;
 			}
 		}
-		rootGo.SetActive(true);
 	}
 }

@@ -17,8 +17,9 @@ static class Play
 	public static string Start(string saveDir = null)
 	{
 		saveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "towerrpg-tests-" + Guid.NewGuid());
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saveDir);
+		// The old run is ended first: its objects save on destroy, into its own folder.
 		Engine.Reset();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saveDir);
 		IEnumerable<FieldInfo> fields = typeof(GlobalManager).Assembly.GetTypes()
 			.Where(t => !t.ContainsGenericParameters)
 			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

@@ -108,6 +108,16 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) { pressed.Add(key); }
 
+		// The app goes to the background (true) or comes back: OnApplicationPause to every behaviour; PlayerPrefs are written on pause.
+		public static void Pause(bool paused)
+		{
+			foreach (var b in behaviours.ToArray())
+				if (b.awoken && !b.dead)
+					Call(b, "OnApplicationPause", paused);
+			if (paused)
+				PlayerPrefs.Save();
+		}
+
 		public static void SetLayerName(int layer, string name) { layers[layer] = name; }
 
 		public static void Reset()
