@@ -41,10 +41,7 @@ namespace Player
 		public static void Start()
 		{
 			Engine.Reset();
-			Engine.SetLayerName(UIBehaviour.PausedLayer, "Paused");
-			Engine.SetLayerName(AStarLayer, "AStar");
 			Engine.SetLayerName(SpineLayer, "SpineUI");
-			Engine.SetLayerName(FruitLayer, "Fruit");
 			UICamera.eventReceiverMask = ~(1 << UIBehaviour.PausedLayer);
 			foreach (MethodInfo m in typeof(Host).Assembly.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
 			{
@@ -117,8 +114,7 @@ namespace Player
 
 		static bool Clickable(GameObject go)
 		{
-			Collider c = go.collider;
-			return Visible(go.transform) && (c == null || c.enabled) && (UICamera.eventReceiverMask & (1 << go.layer)) != 0;
+			return Visible(go.transform) && UICamera.Receives(go);
 		}
 
 		/// <summary>

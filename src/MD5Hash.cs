@@ -23,11 +23,8 @@ public static class MD5Hash
 	{
 		using (Aes aes = Create(key))
 		{
-			byte[] data = aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.IV);
-			byte[] all = new byte[aes.IV.Length + data.Length];
-			aes.IV.CopyTo(all, 0);
-			data.CopyTo(all, aes.IV.Length);
-			return Convert.ToBase64String(all);
+			byte[] iv = aes.IV;
+			return Convert.ToBase64String([.. iv, .. aes.EncryptCbc(Encoding.UTF8.GetBytes(text), iv)]);
 		}
 	}
 

@@ -31,7 +31,6 @@ public class RoleAnimInRoom : MonoBehaviour
 	public Callback onSkillFinished;
 
 	SkeletonAnimation skeleton;
-	Shader animShader;
 	bool playingSkill;
 	bool playing;
 
@@ -93,22 +92,16 @@ public class RoleAnimInRoom : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A hit flashes the fighter white for a moment: drawn with the text shader, then with NGUI's
-	/// usual one again (the shaders BattleManager looks up).
+	/// A hit would flash the fighter white for a moment; nothing is drawn here.
 	/// </summary>
 	public void Wound()
 	{
-		SetAnimShader(Shader.Find("GUI/Text Shader"));
-		this.YieldSeconds(0.1f, delegate {
-			SetAnimShader(Shader.Find("Unlit/Transparent Colored"));
-		});
 	}
 
 	/// <summary>
-	/// The shader the skeleton is drawn with.
+	/// The shader the skeleton would be drawn with; nothing is drawn here.
 	/// </summary>
 	public void SetAnimShader(Shader shader)
 	{
-		animShader = shader;
 	}
 }

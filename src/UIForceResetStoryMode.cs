@@ -47,21 +47,13 @@ public class UIForceResetStoryMode : MonoSingleton<UIForceResetStoryMode>
 		var parts = GlobalManager.Instance.mapInfoList;
 		for (int i = 0; i < parts.Count && i < 7; i++)
 		{
-			Delete("Save/" + parts[i].fileName + ".unity3d");
+			SaveOrLoad.Delete(Paths.savePath + "Save/" + parts[i].fileName + ".unity3d");
 		}
-		Delete("Save/Missions/mission.unity3d");
-		Delete("Save/Preferences/user.unity3d");
+		SaveOrLoad.Delete(Paths.savePath + "Save/Missions/mission.unity3d");
+		SaveOrLoad.Delete(Paths.savePath + "Save/Preferences/user.unity3d");
 		UserManager.Instance.profile.ResetAllRoleLV();
 		UserManager.Instance.itemMgr.ResetDoorKeyNumber();
 		SettingMenu.DoNotSaveMissionsAndUserPrefs = true;
 		PlayerPrefs.SetInt(VersionKey, 1);
-	}
-
-	static void Delete(string file)
-	{
-		if (System.IO.File.Exists(Paths.savePath + file))
-		{
-			System.IO.File.Delete(Paths.savePath + file);
-		}
 	}
 }

@@ -27,16 +27,8 @@ public class UILoading : MonoBehaviour
 	/// </summary>
 	public static void DeleteClassicData()
 	{
-		Delete(Paths.savePath + "Save/Classic/data.unity3d");
-		Delete(Paths.savePath + "Save/" + GlobalManager.Instance.mapInfoList[ClassicPart].fileName + ".unity3d");
-	}
-
-	static void Delete(string file)
-	{
-		if (System.IO.File.Exists(file))
-		{
-			System.IO.File.Delete(file);
-		}
+		SaveOrLoad.Delete(Paths.savePath + "Save/Classic/data.unity3d");
+		SaveOrLoad.Delete(Paths.savePath + "Save/" + GlobalManager.Instance.mapInfoList[ClassicPart].fileName + ".unity3d");
 	}
 
 	void Start()

@@ -41,10 +41,12 @@ public class UserPrefs
 		}
 	}
 
+	/// <summary>
+	/// The counters to save; name (the callers pass "user") is not kept.
+	/// </summary>
 	public UserPrefsData GetData(string name)
 	{
 		UserPrefsData data = new UserPrefsData();
-		data.name = name;
 		foreach (KeyValuePair<string, int> kv in ints)
 		{
 			data.ints.Add(new StringPairInt { key = kv.Key, val = kv.Value });

@@ -6,6 +6,5 @@ using System.Collections.Generic;
 [System.Serializable]
 public class UserPrefsData
 {
-	public string name = string.Empty;
 	public List<StringPairInt> ints = new List<StringPairInt>();
 }

@@ -59,7 +59,6 @@ public class AStarTests
 	public void RaycastFindsTileUnderPosition()
 	{
 		Engine.Reset();
-		Engine.SetLayerName(8, "AStar");
 		var a = new GameObject("AStar").AddComponent<AStarManager>();
 		a.rayLayer = 1 << 8;
 		var mapRoot = new GameObject("mapRoot");

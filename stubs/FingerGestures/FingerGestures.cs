@@ -27,10 +27,10 @@ public static class FingerGestures
 			receiver.hovered = null;
 		}
 		Hover(finger, from);
-		int steps = Mathf.Max(1, Mathf.CeilToInt(Vector2.Distance(from, to) / sampleStep));
+		int steps = Mathf.Max(1, (int)System.Math.Ceiling(Vector3.Distance(from, to) / sampleStep));
 		for (int i = 1; i <= steps; i++)
 		{
-			Vector2 at = Vector2.Lerp(from, to, (float)i / steps);
+			Vector2 at = Vector3.Lerp(from, to, (float)i / steps);
 			Send("OnFingerMove", new FingerMotionEvent(), finger, at);
 			Hover(finger, at);
 			finger.PreviousPosition = at;
@@ -52,7 +52,7 @@ public static class FingerGestures
 		gesture.RecognizedTemplate = new PointCloudGestureTemplate { name = templateName };
 		foreach (FingerGesturesReceiver receiver in Receivers())
 		{
-			receiver.SendMessage("OnCustomGesture", gesture, SendMessageOptions.DontRequireReceiver);
+			receiver.gameObject.SendMessage("OnCustomGesture", gesture);
 		}
 	}
 
@@ -67,7 +67,7 @@ public static class FingerGestures
 		e.Position = at;
 		foreach (FingerGesturesReceiver receiver in Receivers())
 		{
-			receiver.SendMessage(message, e, SendMessageOptions.DontRequireReceiver);
+			receiver.gameObject.SendMessage(message, e);
 		}
 	}
 
@@ -82,7 +82,7 @@ public static class FingerGestures
 			if (now != null && now != receiver.hovered)
 			{
 				FingerHoverEvent e = new FingerHoverEvent { Phase = FingerHoverPhase.Enter, Finger = finger, Position = at };
-				receiver.SendMessage("OnFingerHover", e, SendMessageOptions.DontRequireReceiver);
+				receiver.gameObject.SendMessage("OnFingerHover", e);
 			}
 			receiver.hovered = now;
 		}

@@ -3,22 +3,19 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
 {
-	public class PlayGamesPlatform : ISocialPlatform
+	public class PlayGamesPlatform
 	{
-		class LocalUser : ILocalUser
+		public class LocalUser
 		{
 			public bool authenticated { get; private set; }
-			public string userName { get { return "Local user"; } }
-			public string id { get { return "local"; } }
 
 			public void Authenticate(Action<bool> callback)
 			{
 				authenticated = true;
-				Debug.Log("[play games] signed in as " + userName);
+				Debug.Log("[play games] signed in as Local user");
 				if (callback != null) callback(true);
 			}
 		}
@@ -36,7 +33,7 @@ namespace GooglePlayGames
 			return platform;
 		}
 
-		public ILocalUser localUser { get { return user; } }
+		public LocalUser localUser { get { return user; } }
 
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{

@@ -5,7 +5,7 @@ using UnityEngine;
 public class HUDText : MonoBehaviour
 {
 	/// <summary>Stay time of a text added at a world position.</summary>
-	public const float stayAtPosition = 1f;
+	const float stayAtPosition = 1f;
 
 	/// <summary>Shows obj in colour c for stayDuration seconds.</summary>
 	public void Add(object obj, Color c, float stayDuration)
@@ -21,8 +21,8 @@ public class HUDText : MonoBehaviour
 
 	GameObject AddLabel(object obj, Color c, float stay)
 	{
-		GameObject go = NGUITools.AddChild(gameObject);
-		go.name = "HUDText";
+		GameObject go = new GameObject("HUDText");
+		go.transform.SetParent(transform, false);
 		UILabel label = go.AddComponent<UILabel>();
 		label.text = obj.ToString();
 		label.color = c;

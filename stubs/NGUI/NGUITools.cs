@@ -4,31 +4,18 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	static AudioSource audioSource;
-
 	public static float soundVolume = 1f;
-
-	/// <summary>A new empty child of parent, placed at the parent's origin on the parent's layer.</summary>
-	public static GameObject AddChild(GameObject parent)
-	{
-		return Attach(parent, new GameObject());
-	}
 
 	/// <summary>A clone of prefab under parent: local position zero, scale one, the parent's layer.</summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		return Attach(parent, (GameObject)Object.Instantiate(prefab));
-	}
-
-	static GameObject Attach(GameObject parent, GameObject go)
-	{
+		GameObject go = Object.Instantiate(prefab);
 		if (parent != null)
 		{
 			go.transform.parent = parent.transform;
 			go.layer = parent.layer;
 		}
 		go.transform.localPosition = Vector3.zero;
-		go.transform.localRotation = Quaternion.identity;
 		go.transform.localScale = Vector3.one;
 		return go;
 	}
@@ -43,20 +30,9 @@ public static class NGUITools
 		}
 	}
 
-	/// <summary>Plays clip at soundVolume on a shared source; nothing (null) when muted.</summary>
-	public static AudioSource PlaySound(AudioClip clip)
+	/// <summary>There is no sound device (see AudioSource): nothing to play, muted (soundVolume 0) or not.</summary>
+	public static void PlaySound(AudioClip clip)
 	{
-		if (clip == null || soundVolume < 0.01f) return null;
-		if (audioSource == null)
-		{
-			GameObject go = new GameObject("NGUI Sound");
-			Object.DontDestroyOnLoad(go);
-			audioSource = go.AddComponent<AudioSource>();
-		}
-		audioSource.clip = clip;
-		audioSource.volume = soundVolume;
-		audioSource.Play();
-		return audioSource;
 	}
 }
 

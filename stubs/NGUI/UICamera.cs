@@ -1,5 +1,5 @@
-// Stand-in for the NGUI UI plugin's event system: UICamera takes the host's clicks and presses
-// and sends them as the OnClick / OnPress messages; UIEventListener turns those into delegates.
+// Stand-in for the NGUI UI plugin's event system: UICamera takes the host's clicks and sends
+// them as the OnClick message; UIEventListener turns that into its delegate.
 using UnityEngine;
 
 public static class UICamera
@@ -11,20 +11,12 @@ public static class UICamera
 	public static bool Click(GameObject go)
 	{
 		if (!Receives(go)) return false;
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		return true;
-	}
-
-	/// <summary>Host input: presses (true) or releases (false) go. True when delivered.</summary>
-	public static bool Press(GameObject go, bool pressed)
-	{
-		if (!Receives(go)) return false;
-		go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick");
 		return true;
 	}
 
 	/// <summary>Only an active object whose collider (if any) is enabled, on a receiving layer.</summary>
-	static bool Receives(GameObject go)
+	public static bool Receives(GameObject go)
 	{
 		return go != null && go.activeInHierarchy && (go.collider == null || go.collider.enabled)
 			&& (eventReceiverMask & (1 << go.layer)) != 0;
@@ -37,7 +29,7 @@ public class UIEventListener : MonoBehaviour
 	public delegate void BoolDelegate(GameObject go, bool state);
 
 	public VoidDelegate onClick;
-	public BoolDelegate onPress;
+	public BoolDelegate onPress;	// the host sends no presses
 
 	/// <summary>The listener on go, added if it has none.</summary>
 	public static UIEventListener Get(GameObject go)
@@ -50,10 +42,5 @@ public class UIEventListener : MonoBehaviour
 	void OnClick()
 	{
 		if (onClick != null) onClick(gameObject);
-	}
-
-	void OnPress(bool isPressed)
-	{
-		if (onPress != null) onPress(gameObject, isPressed);
 	}
 }

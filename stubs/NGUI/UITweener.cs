@@ -33,7 +33,7 @@ public abstract class UITweener : MonoBehaviour
 
 	void Update()
 	{
-		factor = duration > 0f ? Mathf.Min(1f, factor + Time.deltaTime / duration) : 1f;
+		factor = duration > 0f ? System.Math.Min(1f, factor + Time.deltaTime / duration) : 1f;
 		Sample(factor);
 		if (factor < 1f) return;
 		enabled = false;
@@ -98,6 +98,6 @@ public class TweenAlpha : UITweener
 	protected override void Sample(float factor)
 	{
 		UIWidget widget = GetComponentInChildren<UIWidget>();
-		if (widget != null) widget.alpha = Mathf.Lerp(from, to, factor);
+		if (widget != null) widget.alpha = from + (to - from) * factor;
 	}
 }

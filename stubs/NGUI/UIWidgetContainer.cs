@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIWidgetContainer : MonoBehaviour
 {
-	public float cellHeight = 100f;
+	const float cellHeight = 100f;
 
 	bool reposition;
 

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -32,7 +31,6 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
 		public Vector3 localScale { get { return ls; } set { ls = value; } }
-		public Quaternion localRotation { get { return lr; } set { lr = value; } }
 		public Vector3 lossyScale { get { return p is null ? ls : Vector3.Scale(p.lossyScale, ls); } }
 		public Vector3 position
 		{
@@ -92,21 +90,12 @@ namespace UnityEngine
 		public Color backgroundColor;
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
 		public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
-		public static Camera main
-		{
-			get
-			{
-				return Engine.objects.Where(g => g.tag == "MainCamera" && g.activeInHierarchy)
-					.Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
-			}
-		}
 	}
 
 	// There is no sound device: Play has nothing to do.
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f;
 		public void Play() { }
 	}
 

@@ -9,8 +9,8 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		public const float frameTime = 1f / 30f;
-		public static int frameCount { get; private set; }
+		internal const float frameTime = 1f / 30f;
+		internal static int frameCount { get; private set; }
 		public static bool quitRequested { get; internal set; }
 
 		internal static readonly List<GameObject> objects = new List<GameObject>(), assets = new List<GameObject>();
@@ -25,7 +25,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		static readonly Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
-		internal static readonly object NotFound = new object();
 		internal static double time, unscaledTime;
 		internal static float timeScale = 1f;
 		internal static int assetDepth, hold; // hold > 0: Awake waits (scene being built, hierarchy being cloned)
@@ -127,7 +126,6 @@ namespace UnityEngine
 				MarkDead(g);
 			objects.Clear(); assets.Clear(); behaviours.Clear(); coroutines.Clear(); doomed.Clear(); delayed.Clear();
 			scenes.Clear(); prefabBuilders.Clear(); prefabs.Clear(); pressed.Clear(); keys.Clear(); layers.Clear();
-			layers[0] = "Default"; layers[1] = "TransparentFX"; layers[2] = "Ignore Raycast"; layers[4] = "Water"; layers[5] = "UI";
 			frameCount = 0;
 			time = unscaledTime = 0;
 			timeScale = 1f;
@@ -244,7 +242,7 @@ namespace UnityEngine
 					c.done = true;
 		}
 
-		// Calls a message method (public or private, inherited too); returns NotFound when there is none.
+		// Calls a message method (public or private, inherited too) and returns its result; null when there is none.
 		// A non-null argument goes to a one-parameter overload that takes it, else a parameterless one is called.
 		internal static object Call(MonoBehaviour b, string name, object arg)
 		{
@@ -261,7 +259,7 @@ namespace UnityEngine
 			var one = arg == null ? null : ms.FirstOrDefault(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(arg));
 			var pick = one ?? ms.FirstOrDefault(m => m.GetParameters().Length == 0);
 			if (pick == null)
-				return NotFound;
+				return null;
 			try { return pick.Invoke(b, one != null ? new[] { arg } : null); }
 			catch (TargetInvocationException e)
 			{

@@ -95,20 +95,16 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		// Unity: sent to every behaviour of an active GameObject; a null value calls the parameterless method.
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		// The plug-ins' messages (Unity's SendMessage without a required receiver): sent to every behaviour
+		// of an active GameObject; a null value calls the parameterless method.
+		internal void SendMessage(string methodName, object value = null)
 		{
 			if (!activeInHierarchy)
 				return;
-			bool found = false;
 			foreach (var c in comps.ToArray())
-				if (c is MonoBehaviour b && Engine.Call(b, methodName, value) != Engine.NotFound)
-					found = true;
-			if (!found && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
+				if (c is MonoBehaviour b)
+					Engine.Call(b, methodName, value);
 		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		// "a/b/c" starts at any active object named a ("/a/b/c": a root); only active objects are found.
 		public static GameObject Find(string name)

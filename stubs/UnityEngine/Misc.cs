@@ -125,7 +125,6 @@ namespace UnityEngine
 		public static int Range(int min, int max) { return max <= min ? min : Engine.random.Next(min, max); }
 		public static float Range(float min, float max) { return min + (float)Engine.random.NextDouble() * (max - min); }
 		public static float value { get { return (float)Engine.random.NextDouble(); } }
-		public static int seed { set { Engine.random = new System.Random(value); } }
 	}
 
 	public static class Debug
@@ -150,7 +149,7 @@ namespace UnityEngine
 						{
 							best = d;
 							hit = true;
-							hitInfo = new RaycastHit { collider = box, point = ray.origin + ray.direction * d };
+							hitInfo = new RaycastHit { collider = box };
 						}
 			return hit;
 		}
@@ -195,7 +194,6 @@ namespace UnityEngine
 
 	public enum SystemLanguage { Chinese = 6, English = 10 }
 	public enum KeyCode { Escape = 27 }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public sealed class HideInInspector : Attribute { }
 	public sealed class SerializeField : Attribute { }

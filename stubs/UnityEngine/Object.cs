@@ -25,7 +25,6 @@ namespace UnityEngine
 			return xn || yn ? xn && yn : ReferenceEquals(x, y);
 		}
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
-		public static implicit operator bool(Object o) { return !(o is null || o.dead); }
 		public override bool Equals(object o) { return o is Object x ? this == x : o == null && dead; }
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
 
@@ -55,7 +54,6 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) { return Live(type).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Live(typeof(T)).Cast<T>().ToArray(); }
 
-		public static Object Instantiate(Object original) { return Clone(original, null, Quaternion.identity); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, Quaternion.identity); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
 

@@ -88,7 +88,7 @@ public class iTween : MonoBehaviour
 			TakeStart();
 		}
 		elapsed += Time.deltaTime;
-		float p = time > 0f ? Mathf.Min(1f, elapsed / time) : 1f;
+		float p = time > 0f ? Math.Min(1f, elapsed / time) : 1f;
 		Apply(p, Ease(p));
 		if (p < 1f) return;
 		enabled = false;
@@ -133,7 +133,7 @@ public class iTween : MonoBehaviour
 				Send("onupdate", args["from"] is int ? (object)Mathf.RoundToInt(v) : v);
 				break;
 			case Kind.Punch:
-				transform.localPosition = points[0] + points[1] * (Mathf.Sin(p * Mathf.PI * 4f) * (1f - p));
+				transform.localPosition = points[0] + points[1] * ((float)Math.Sin(p * Math.PI * 4.0) * (1f - p));
 				break;
 		}
 	}
@@ -161,7 +161,6 @@ public class iTween : MonoBehaviour
 		if (method == null) return;
 		GameObject target = args[key + "target"] as GameObject;
 		if (target == null) target = gameObject;
-		if (value == null) target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
-		else target.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage(method, value);
 	}
 }
