@@ -73,9 +73,7 @@ namespace Player
 			}
 			Build.Label("lab", Part<ClassicTip>(go, "ClassicTip").rootGo, (string)data["tips"]);
 
-			UISelectTiper tiper = Build.Add<UISelectTiper>(Build.Go("UISelectTiper", root), "moveableTip", "unmoveableTip");
-			tiper.moveableTip = Marker("moveable", "path found");
-			tiper.unmoveableTip = Marker("unmoveable", "no path");
+			Common.SelectTiper(root);
 			Common.TipInPanel(root);
 			UIStageDescInClassicMode desc = Build.Add<UIStageDescInClassicMode>(Build.Go("UIStageDescInClassicMode", root));
 			desc.btnNext.collider.enabled = false;
@@ -102,16 +100,6 @@ namespace Player
 				open.enabled = false;
 				open.loop = false;
 				open.frames.AddRange(new[] { name + "0", name + "1", name + "2" });
-				return go;
-			});
-		}
-
-		/// <summary>The marker of a clicked tile, with a word saying whether a path was found.</summary>
-		static GameObject Marker(string name, string text)
-		{
-			return Engine.BuildAsset(() => {
-				GameObject go = new GameObject(name);
-				Build.Label("lab", go, text);
 				return go;
 			});
 		}

@@ -102,6 +102,24 @@ namespace Player
 			});
 		}
 
+		/// <summary>The marker of a clicked tile, with a word saying whether a path was found.</summary>
+		public static UISelectTiper SelectTiper(GameObject parent)
+		{
+			UISelectTiper tiper = Build.Add<UISelectTiper>(Build.Go("UISelectTiper", parent), "moveableTip", "unmoveableTip");
+			tiper.moveableTip = Marker("moveable", "path found");
+			tiper.unmoveableTip = Marker("unmoveable", "no path");
+			return tiper;
+		}
+
+		static GameObject Marker(string name, string text)
+		{
+			return Engine.BuildAsset(() => {
+				GameObject go = new GameObject(name);
+				Build.Label("lab", go, text);
+				return go;
+			});
+		}
+
 		public static UITipInWindow TipInWindow(GameObject parent)
 		{
 			UITipInWindow tip = Build.Add<UITipInWindow>(Build.Go("UITipInWindow", parent));

@@ -86,9 +86,7 @@ namespace Player
 			Build.Fill(shop, data["darkShop"]);
 			shop.btns = shop.keys.Select((k, i) => RoleMenuGroup.Caption(Build.Button("btnBuy" + i, shop.rootGo), k + " " + shop.pays[i])).ToArray();
 			shop.rootGo.SetActive(false);
-			UISelectTiper tiper = Build.Add<UISelectTiper>(Build.Go("UISelectTiper", root), "moveableTip", "unmoveableTip");
-			tiper.moveableTip = Marker("moveable", "path found");
-			tiper.unmoveableTip = Marker("unmoveable", "no path");
+			Common.SelectTiper(root);
 			UIStageDesc desc = RoleMenuGroup.Captions(Build.Add<UIStageDesc>(Build.Go("UIStageDesc", root)));
 			desc.btnNext.collider.enabled = false;
 			Build.Label("lab", Add<PickUpMissionFx>(root, "PickUpMissionFx", false).rootGo, "mission accepted");
@@ -231,16 +229,6 @@ namespace Player
 		static GameObject Blank(string name)
 		{
 			return (GameObject)Build.Placeholder(typeof(GameObject), name);
-		}
-
-		/// <summary>The marker of a clicked tile, with a word saying whether a path was found.</summary>
-		static GameObject Marker(string name, string text)
-		{
-			return Engine.BuildAsset(() => {
-				GameObject go = new GameObject(name);
-				Build.Label("lab", go, text);
-				return go;
-			});
 		}
 
 		/// <summary>
