@@ -19,7 +19,7 @@ namespace Player
 		{
 			JToken data = Build.Data("Classic");
 			GameObject root = Common.UiRoot();
-			Build.Go("AStar").AddComponent<AStarManager>().rayLayer = 1 << Host.AStarLayer;
+			Build.Go("AStar").AddComponent<AStarManager>().rayLayer = 1 << UIBehaviour.ResumeLayer;
 
 			GameObject mapGo = Build.Go("Map", root);
 			MapManager map = Build.Add<MapManager>(mapGo, "dialogRoot");

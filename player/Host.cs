@@ -33,7 +33,6 @@ namespace Player
 	/// </summary>
 	public static class Host
 	{
-		public const int AStarLayer = 9;
 		public const int SpineLayer = 10;
 		public const int FruitLayer = 11;
 		public const string Commands = "click NAME | key NAME | wait SECONDS | show | swipe [TIMES] | draw SHAPE | quit";
@@ -151,6 +150,13 @@ namespace Player
 				if (Visible(label.transform) && !string.IsNullOrEmpty(label.text))
 				{
 					sb.AppendLine(Path(label.transform) + ": " + label.text);
+				}
+			}
+			foreach (UIToggle toggle in Object.FindObjectsOfType<UIToggle>())
+			{
+				if (Visible(toggle.transform))
+				{
+					sb.AppendLine(Path(toggle.transform) + ": " + (toggle.value ? "checked" : "unchecked"));
 				}
 			}
 			if (GlobalManager.mapMgr != null && MapData.current != null && GlobalManager.mover != null && GlobalManager.mapMgr.mapRoot.activeInHierarchy)

@@ -17,7 +17,8 @@ namespace Player
 		/// <summary>
 		/// The group under parent. With tutorial, the role menu has its tutorial pages (the main
 		/// menu's): the first is shown when the tutorial has reached the role menu
-		/// (MtwyTutorialKey 2), so opening the menu then runs it.
+		/// (MtwyTutorialKey 2), so opening the menu then runs it; it has no labGlod, as the main
+		/// menu's own labels show gold.
 		/// </summary>
 		public static RoleMenu Create(GameObject parent, bool tutorial = false)
 		{
@@ -50,7 +51,7 @@ namespace Player
 					typeof(RoleMenu).GetField(click.name).SetValue(rm, click);
 				}
 			}
-			Finish(rm, data["RoleMenu"], "tutorial0", "tutorial1", "tutorial2", "tutorial3", "tutorial4", "tutorial5", "tutorial6",
+			Finish(rm, data["RoleMenu"], tutorial ? "labGlod" : "", "tutorial0", "tutorial1", "tutorial2", "tutorial3", "tutorial4", "tutorial5", "tutorial6",
 				"click1", "click2", "click3", "click4", "click5", "click6");
 
 			SkillListMenu skills = go.AddComponent<SkillListMenu>();

@@ -22,7 +22,7 @@ namespace Player
 			GameObject root = Common.UiRoot();
 			Camera cam = root.GetComponentInChildren<Camera>();
 			Build.Go("HUDRoot", root).AddComponent<HUDRoot>();
-			Build.Go("AStar").AddComponent<AStarManager>().rayLayer = 1 << Host.AStarLayer;
+			Build.Go("AStar").AddComponent<AStarManager>().rayLayer = 1 << UIBehaviour.ResumeLayer;
 
 			// The in-map menu: its rootGo hides under other menus, goInMap (map and HUD) in battle.
 			// Wire puts the plain fields (labels, panels) under goInMap, rootGo until it is set.

@@ -605,6 +605,7 @@ public class GameController2 : MonoSingleton<GameController2>
                                     wantTo.typeId = 0;
                                     wantTo.hashId = 0;
                                     
+                                    sMenu.UpdatePanel();
                                     enabled = true;
                                 };
                                 d2.Open(true);
@@ -633,6 +634,7 @@ public class GameController2 : MonoSingleton<GameController2>
                                     wantTo.typeId = 0;
                                     wantTo.hashId = 0;
                                     
+                                    sMenu.UpdatePanel();
                                     enabled = true;
                                 };
                                 d2.Open(true);
@@ -667,6 +669,7 @@ public class GameController2 : MonoSingleton<GameController2>
                                         wantTo.hashId = 0;
                                     }
                                     
+                                    sMenu.UpdatePanel();
                                     enabled = true;
                                 };
                                 d2.Open(true);
@@ -700,6 +703,7 @@ public class GameController2 : MonoSingleton<GameController2>
                                         wantTo.hashId = 0;
                                     }
                                     
+                                    sMenu.UpdatePanel();
                                     enabled = true;
                                 };
                                 d2.Open(true);

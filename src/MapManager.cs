@@ -308,8 +308,8 @@ public class MapManager : MonoBehaviour
 			{
 				gc2.AttachEvents ();
 				// When a last floor is saved and differs from the current one, the game switches
-				// there and places the player at the saved cell. On the same floor the player is
-				// placed at the saved cell too.
+				// there and places the player at the saved cell. On the same floor, a changed
+				// start point overwrites the saved cell.
 				if (!String.IsNullOrEmpty (MonoSingleton<GameController2>.Instance.data.lastFloor))
 				{
 					if (gc2.data.lastFloor != MapData.current.key)
@@ -332,7 +332,9 @@ public class MapManager : MonoBehaviour
 					{
 						if (gc2.data.lastX != startX || gc2.data.lastY != startY)
 						{
-							GlobalManager.mover.moveTarget.position = widgets [gc2.data.lastX, gc2.data.lastY].transform.position;
+							gc2.data.lastX = startX;
+							gc2.data.lastY = startY;
+							GlobalManager.mover.moveTarget.position = widgets [startX, startY].transform.position;
 						}
 					}
 				}

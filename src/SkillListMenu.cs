@@ -263,10 +263,10 @@ public class SkillListMenu : MonoBehaviour {
 		
 		StringPairInt p = rp.skillList [localIndex];
 
-		// The cost passed here is for the current level; after the level-up the row shows the cost
-		// of the new level, e.g. at level 9 it charges PayForLvUp(9) and then shows
-		// PayForLvUp(10).
-		int pg = skd.PayForLvUp (p.val, false);
+		// The cost of reaching the next level, as the row shows it; after the level-up the row shows
+		// the cost of the one after, e.g. at level 9 it charges PayForLvUp(10) and then shows
+		// PayForLvUp(11).
+		int pg = skd.PayForLvUp (p.val + 1, false);
 		
 		int cug = MonoSingleton<UserManager>.Instance.UpdateGlod(0);
 		
@@ -280,7 +280,7 @@ public class SkillListMenu : MonoBehaviour {
 			p.val++;
 
 			this.tips[localIndex] = this.GetSkillInfo(skd, p.val);
-			pg = skd.PayForLvUp (p.val, false);
+			pg = skd.PayForLvUp (p.val + 1, false);
 
 			si.SetUpLvInfo(p.val);
 			si.SetUpGlod(pg);

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The saved player profile. A new one is the new-game profile: the three heroes at level 1 with
-/// Miller owned and playing, starting gold and diamonds, and an empty bag. Health, damage and
-/// defence are filled from the role database (UserManager) when the main menu opens.
+/// Miller owned and playing, starting gold and diamonds, and an empty bag. Each hero starts at the
+/// full health of level 1 (Resources/Heroes.json); damage and defence are filled from the role
+/// database (UserManager) when the main menu opens.
 /// </summary>
 [System.Serializable]
 public class UserProfile
@@ -21,9 +22,11 @@ public class UserProfile
 
 	public UserProfile()
 	{
+		int[] startHealth = { 300, 260, 340 };
 		for (int i = 0; i < roleKeys.Count; i++)
 		{
 			RoleProfile rp = new RoleProfile();
+			rp.health = startHealth[i];
 			rp.skillList.Add(new StringPairInt { key = "first", val = 1 });
 			rp.skillList.Add(new StringPairInt { key = "second", val = 1 });
 			rp.skillList.Add(new StringPairInt { key = "third", val = 1 });

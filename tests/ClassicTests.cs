@@ -54,8 +54,8 @@ public class ClassicTests
 		return MapData.current.nodeDatas[x, y].typeId;
 	}
 
-	// C1: a new run starts on the start cell of the front floor; a later run resumes on the floor
-	// and cell where the hero last arrived, the front floor included.
+	// C1: a new run starts on the start cell of the front floor; a later run resumes there on the
+	// front floor, and on the floor and cell where the hero last arrived on another floor.
 	[Fact]
 	public void EntersOnTheStartCellAndResumesOnTheSavedFloorAndCell()
 	{
@@ -67,7 +67,7 @@ public class ClassicTests
 		Walk(0, 7);
 		Play.Do("quit");
 		Enter(dir);
-		AssertHero("1", 0, 6);
+		AssertHero("1", 0, 0);
 		Walk(0, 7);
 		Play.Do("quit");
 		Enter(dir);
@@ -152,6 +152,7 @@ public class ClassicTests
 		Assert.Equal(6, Tile(4, 7));
 		Meet(6, 7);
 		Assert.Equal(new[] { 40, 0 }, new[] { D.atk, Tile(6, 7) });
+		Assert.Contains("labAtk: 40", Play.Do("show"));
 		Meet(8, 7);
 		Assert.Equal(new[] { 10, 6 }, new[] { D.def, Tile(8, 7) });
 		G.UpdateProperty(ClassicModeProperties.GOLD, 600);

@@ -55,6 +55,8 @@ public class MainMenuTests
 		Assert.Contains("does not take clicks", Play.Do("click btnStage"));
 		Play.Do("wait 1");
 		Assert.Contains("enterStageTip", Show());
+		// The labels follow every change, after the role menu has opened and closed too.
+		Play.Do("click btnCharacter", "click btnBack", "wait 0.5");
 		User.UpdateGlod(5);
 		User.UpdateDiamond(-5);
 		Assert.Contains("labGlod: 1005", Show());
@@ -105,7 +107,8 @@ public class MainMenuTests
 	[Fact]
 	public void M5_RoleMenuShowsEachHerosStatus()
 	{
-		Start();
+		// A new game, in the tutorial: every hero at the full health of its level.
+		Start(false);
 		Play.Do("click btnCharacter");
 		Assert.Contains("labName: Miller", Show());
 		Assert.Contains("labHp: 300", Show());
@@ -113,6 +116,7 @@ public class MainMenuTests
 		Play.Do("click btnRight");
 		Assert.Contains("labName: Bonita", Show());
 		Assert.Contains("labAtk: 36", Show());
+		Assert.Contains("labHp: 260", Show());
 		Play.Do("click btnLeft");
 		Assert.Contains("labDef: 10", Show());
 	}
@@ -175,10 +179,11 @@ public class MainMenuTests
 	{
 		Start();
 		Play.Do("click btnCharacter", "click btnSkill", "wait 0.5", "click skill1/btnAddition", "click skill1/btnAddition");
-		// Each level-up charges the price of the level it leaves: Lv1 is free, Lv2 66.
+		// Each level-up charges the price the row shows, of the level it reaches: Lv2 66, Lv3 132.
 		Assert.Equal(3, User.GetRoleProfile().skillList[1].val);
-		Assert.Equal(934, Gold);
+		Assert.Equal(802, Gold);
 		Assert.Contains("skill1/labLvInfo: Lv3 to Lv4", Show());
+		Assert.Contains("skill1/labGlod: 198", Show());
 	}
 
 	[Fact]
@@ -297,9 +302,8 @@ public class MainMenuTests
 		Start();
 		GlobalManager.Instance.EnableBGM(false);
 		Play.Do("click btnSetting", "wait 0.2");
-		SettingMenu settings = UnityEngine.Object.FindObjectOfType<SettingMenu>();
-		Assert.True(settings.togBgm.value);
-		Assert.False(settings.togFx.value);
+		Assert.Contains("togBgm: checked", Show());
+		Assert.Contains("togFx: unchecked", Show());
 
 		string classic = Paths.savePath + "Save/Classic/data.unity3d", map = Paths.savePath + "Save/Map_xuzhang.unity3d";
 		SaveOrLoad.Save(classic, 1);
@@ -372,7 +376,7 @@ public class MainMenuTests
 		Play.Do("click btnCharacter", "click btnSkill", "wait 0.5", "click skill1/btnAddition", "click skill1/btnAddition");
 		Play.Do("click btnExtract", "click btnTier0");
 		Assert.Contains("lab: k1405", Show());
-		Assert.Equal(new[] { 50, 5, 0, 0, 2 }, new[] { Gold, Diamonds, User.itemMgr.GetItemNumber(7), CombatMachine.GetTimes(), User.GetRoleProfile().skillList[1].val });
+		Assert.Equal(new[] { 50, 5, 0, 0, 1 }, new[] { Gold, Diamonds, User.itemMgr.GetItemNumber(7), CombatMachine.GetTimes(), User.GetRoleProfile().skillList[1].val });
 		Assert.Empty(User.profile.equipmentsInBag);
 	}
 

@@ -311,6 +311,9 @@ public class StoryTests
 	public void S15_ReturnToTown()
 	{
 		Story.Enter();
+		// Cancelled, the map takes clicks again.
+		Play.Do("click btnHuiCheng", "wait 1", "click btnCancel", "wait 1", "click Tile_3_1", "wait 3");
+		Assert.Equal("3,1", Story.Hero());
 		Assert.Contains("body: k613", Play.Do("click btnHuiCheng", "wait 1", "show"));
 		Play.Do("click btnAccept", "wait 3");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
