@@ -283,7 +283,7 @@ public class MainMenuTests
 		Play.Do("wait 1");
 		Assert.Contains("btnMission/token/text", Show());
 		Play.Do("click btnMission", "wait 0.5");
-		Assert.Contains("mission2/labState: (0/10)", Show());
+		Assert.Contains("mission2/labState: (0/3)", Show());
 		Assert.Contains("mission3/labState: k10", Show());
 		Play.Do("click mission1");
 		Assert.Contains("slot0/text: Gold +500", Show());

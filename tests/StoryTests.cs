@@ -133,7 +133,7 @@ public class StoryTests
 		Assert.Contains("lab: path found", Play.Do("click Tile_1_4", "show"));
 		Play.Do("wait 3");
 		Assert.Equal("1,4", Story.Hero());
-		Assert.Contains("lab: no path", Play.Do("wait 1", "click Tile_5_0", "show"));
+		Assert.Contains("lab: no path", Play.Do("wait 1", "click Tile_5_2", "show"));
 		Assert.Equal("1,4", Story.Hero());
 	}
 
@@ -172,10 +172,25 @@ public class StoryTests
 		Assert.Equal(new[] { 0, 0 }, new[] { Story.Items(2), Story.Node(5, 1).typeId });
 		Assert.Contains("body: k6", Play.Do("click Tile_5_3", "wait 2", "show"));
 		Play.Do("click btnCancel", "wait 1");
-		Story.User.itemMgr.UpdateItemNumber(4, 1);
+		Story.User.itemMgr.UpdateItemNumber(10, 1);
 		Assert.Contains("body: k7", Play.Do("click Tile_5_3", "wait 2", "show"));
 		Play.Do("click btnAccept", "wait 1");
-		Assert.Equal(new[] { 0, 0 }, new[] { Story.Items(4), Story.Node(5, 3).typeId });
+		Assert.Equal(new[] { 0, 0 }, new[] { Story.Items(10), Story.Node(5, 3).typeId });
+	}
+
+	// A rune door (8,5) asks only while the hero holds its two runes, and opening it spends none.
+	[Fact]
+	public void RuneDoorOpensOnlyWithEnoughRunesAndKeepsThem()
+	{
+		Story.Enter();
+		Play.Do("click Tile_4_0", "wait 3");
+		Story.User.itemMgr.UpdateItemNumber(11, 1);
+		Assert.Contains("body: k671", Play.Do("click Tile_8_5", "wait 5", "show"));
+		Play.Do("click btnCancel", "wait 1");
+		Story.User.itemMgr.UpdateItemNumber(11, 1);
+		Assert.Contains("body: k673", Play.Do("click Tile_8_5", "wait 2", "show"));
+		Play.Do("click btnAccept", "wait 1");
+		Assert.Equal(new[] { 2, 0 }, new[] { Story.Items(11), Story.Node(8, 5).typeId });
 	}
 
 	[Fact]
