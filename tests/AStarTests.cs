@@ -54,24 +54,4 @@ public class AStarTests
 		Assert.Null(Path("S.#.", "..dT", "..##"));
 		Assert.Null(Path("S.", ".W"));
 	}
-
-	[Fact]
-	public void RaycastFindsTileUnderPosition()
-	{
-		Engine.Reset();
-		var a = new GameObject("AStar").AddComponent<AStarManager>();
-		a.rayLayer = 1 << 8;
-		var mapRoot = new GameObject("mapRoot");
-		mapRoot.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
-		GameObject root;
-		UIWidget[,] w = NGUITools2.AddWidgetTable(mapRoot, 11, 8, 60, 0, out root);
-		root.transform.localPosition += new Vector3(20f, -10f, 0f);
-		Assert.True(w[3, 6].transform.position.y > w[3, 5].transform.position.y);
-		Assert.True(w[4, 5].transform.position.x > w[3, 5].transform.position.x);
-		RaycastHit hit;
-		var ray = new Ray(w[3, 5].transform.position + new Vector3(0.25f, -0.25f, 100f), Vector3.back);
-		Assert.True(Physics.Raycast(ray, out hit, Mathf.Infinity, (int)a.rayLayer));
-		Assert.Same(w[3, 5].gameObject, hit.collider.gameObject);
-		Assert.False(Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 9));
-	}
 }

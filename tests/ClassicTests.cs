@@ -3,7 +3,7 @@ using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
-// Classic mode (jobs C1-C14, notes/map.md "Classic mode") on the classic map
+// Classic mode (jobs C1-C14) on the classic map
 // Resources/Map_jingdianban.json: floor 1 has the item row y=0 from the start (0,0), the doors
 // (y=2), the monsters (y=4, the skeleton at (1,5)), book, shoe and NPCs (y=6, 7), the stairs at
 // (0,7); floor 2 the gems and the boss huolong (y=6). The hero starts with HP 1000, ATK 10, DEF 10.
@@ -193,14 +193,20 @@ public class ClassicTests
 		Assert.Equal(new[] { "2", "1" }, D.unlockFloors);
 	}
 
-	// C9
+	// C9: the shoe's menu takes only floors reached by stairs (the front floor too only once
+	// returned to) and flies there; flying to the floor the hero is on just closes it.
 	[Fact]
-	public void ShoeFliesToAnUnlockedFloor()
+	public void ShoeFliesOnlyToTheFloorsReachedByStairs()
 	{
 		Enter();
-		Walk(0, 7);
-		Walk(0, 7);
 		Walk(2, 6);
+		Assert.Contains("does not take clicks", Play.Do("click btnShoe", "click btnF2"));
+		Play.Do("click btnBack");
+		Walk(0, 7);
+		Assert.Contains("does not take clicks", Play.Do("click btnShoe", "click btnF1"));
+		Play.Do("click btnF2", "wait 1");
+		Assert.True(G.enabled);
+		Walk(0, 7);
 		Play.Do("click btnShoe", "click btnF2", "wait 1");
 		AssertHero("2", 0, 6);
 		Assert.Equal("2", D.lastFloor);
@@ -310,22 +316,5 @@ public class ClassicTests
 		G.UpdateProperty(ClassicModeProperties.DEF, 25);
 		Fight(4, 4);
 		Assert.Equal(new[] { 950, 0 }, new[] { D.hp, Tile(4, 4) });
-	}
-
-	// The shoe's menu takes only floors reached by stairs (the front floor too only once
-	// returned to); flying to the floor the hero is on just closes it.
-	[Fact]
-	public void ShoeMenuOffersOnlyTheFloorsReachedByStairs()
-	{
-		Enter();
-		Walk(2, 6);
-		Assert.Contains("does not take clicks", Play.Do("click btnShoe", "click btnF2"));
-		Play.Do("click btnBack");
-		Walk(0, 7);
-		Assert.Contains("does not take clicks", Play.Do("click btnShoe", "click btnF1"));
-		Play.Do("click btnF2", "wait 1");
-		AssertHero("2", 0, 6);
-		Assert.DoesNotContain("TransmitMenu", Play.Do("show"));
-		Assert.True(G.enabled);
 	}
 }

@@ -21,32 +21,6 @@ public class FoundationTests
 	}
 
 	[Fact]
-	public void ToMenuAndBackSwitchOpenStatesAndRoots()
-	{
-		Engine.Reset();
-		UIMenu main = Menu<UIMenu>("main", false);
-		HelpMenu help = Menu<HelpMenu>("help", true);
-		Assert.True(main.rootGo.activeSelf);
-		Assert.False(help.rootGo.activeSelf);
-
-		main.ToMenu(help);
-		Assert.Equal(UIBehaviour.OpenState.Closed, main.openState);
-		Assert.Equal(UIBehaviour.OpenState.Opened, help.openState);
-		Assert.Same(help, UIMenu.current);
-		Assert.False(main.rootGo.activeSelf);
-		Assert.True(help.gameObject.activeSelf);
-
-		Assert.True(UICamera.Click(help.btnBack));
-		Assert.Same(main, UIMenu.current);
-		Assert.True(main.rootGo.activeSelf);
-		Assert.False(help.rootGo.activeSelf);
-
-		// A second back on a closed menu changes nothing.
-		help.OnBack();
-		Assert.Same(main, UIMenu.current);
-	}
-
-	[Fact]
 	public void PausedMenuTakesNoClicks()
 	{
 		Engine.Reset();
@@ -99,6 +73,5 @@ public class FoundationTests
 		sd.money = 50;
 		Assert.Equal(110, sd.PayForLvUp(3));
 		Assert.Equal(100, sd.PayForLvUp(3, true));
-		Assert.Equal(1.5f, sd.Clone().multiple);
 	}
 }

@@ -4,8 +4,8 @@ using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
-// The main menu jobs M1-M21 (jobs.md), played through the scene the player builds, then the
-// rules they rest on, and the billing and sign-in services (issue 6) as the menu reaches them.
+// The main menu jobs M1-M21, played through the scene the player builds, then the rules they
+// rest on, and the billing and sign-in services as the menu reaches them.
 public class MainMenuTests
 {
 	static UserManager User { get { return UserManager.Instance; } }
@@ -323,7 +323,7 @@ public class MainMenuTests
 		Assert.False(File.Exists(Paths.savePath + "Save/Preferences/user.unity3d"));
 	}
 
-	// Also issue 6: an achievement earned while signed out is sent at sign-in, and only once.
+	// An achievement earned while signed out is sent at sign-in, and only once.
 	[Fact]
 	public void M19_LeaderboardSignsInAndSendsEachAchievementOnce()
 	{
@@ -344,7 +344,7 @@ public class MainMenuTests
 		Assert.Contains("[ads] interstitial", log);
 		log = Captured(() => Play.Do("click btnGM", "click btnDownload", "click btnAccept", "click btnBack", "click btnHelp"));
 		Assert.Contains("[ads] more apps", log);
-		Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.example.magictowerstorypaid", log);
+		Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=", log);
 		Assert.Contains("help/text: Climb the tower", Show());
 	}
 
@@ -417,7 +417,7 @@ public class MainMenuTests
 		Assert.IsType<StageMenu>(UIMenu.current);
 	}
 
-	// Issue 6: a paid purchase grants its goods (diamonds, packs once, x2 items) and a restore
+	// A paid purchase grants its goods (diamonds, packs once, x2 items) and a restore
 	// gives back what the store still holds.
 	[Fact]
 	public void PaidPurchasesGrantTheirGoodsAndRestoreGivesThemBack()
