@@ -43,11 +43,7 @@ namespace Player
 			Build.Wire(status);
 			status.activeShoeSpName = "shoe_on";
 			status.activeBookSpName = "book_on";
-			GenericTip tip = Part<GenericTip>(go, "GenericTip", true);
-			tip.btnCancel.transform.localPosition = new Vector3(-100, -80, 0);
-			tip.btnAccept.transform.localPosition = new Vector3(100, -80, 0);
-			tip.rootGo.transform.localScale = Vector3.zero;
-			NGUITools.SetLayer(tip.rootGo, UIBehaviour.PausedLayer);
+			Common.GenericTip(go, true);
 			go.AddComponent<BattleController2>().locationLeft = Build.Go("locationLeft", go);
 			Part<BattleMenu2>(go, "BattleMenu");
 			ShopMenu2 shop = Part<ShopMenu2>(go, "ShopMenu");

@@ -74,10 +74,10 @@ namespace Player
 			return root;
 		}
 
-		/// <summary>The confirm tip: hidden (scale zero) and paused until opened.</summary>
-		public static GenericTip GenericTip(GameObject parent)
+		/// <summary>The confirm tip (onParent: on parent itself): hidden (scale zero) and paused until opened.</summary>
+		public static GenericTip GenericTip(GameObject parent, bool onParent = false)
 		{
-			GenericTip tip = Build.Add<GenericTip>(Build.Go("GenericTip", parent));
+			GenericTip tip = Build.Add<GenericTip>(onParent ? parent : Build.Go("GenericTip", parent));
 			tip.btnCancel.transform.localPosition = new Vector3(-100, -80, 0);
 			tip.btnAccept.transform.localPosition = new Vector3(100, -80, 0);
 			tip.rootGo.transform.localScale = Vector3.zero;

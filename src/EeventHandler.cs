@@ -31,7 +31,7 @@ public class EeventHandler : MonoBehaviour
 		GlobalManager.mapMgr.SwitchToMap(MapData.current);
 	}
 
-	static void SetAsWay(int x, int y)
+	public static void SetAsWay(int x, int y)
 	{
 		NodeData nd = MapData.current.nodeDatas[x, y];
 		nd.typeId = 0;

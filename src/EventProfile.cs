@@ -35,10 +35,7 @@ public class EventProfile : Profile
 		target.hashId = 0;
 		if (switchTargetType == SwitchTargetType.Building)
 		{
-			if (target.spriteDataList.Count > 1)
-			{
-				target.spriteDataList.RemoveAt(target.spriteDataList.Count - 1);
-			}
+			EeventHandler.SetAsWay(targetX, targetY);
 			GlobalManager.mapMgr.SwitchToMap(MapData.current);
 		}
 

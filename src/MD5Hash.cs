@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -24,7 +25,9 @@ public static class MD5Hash
 		using (Aes aes = Create(key))
 		{
 			byte[] iv = aes.IV;
-			return Convert.ToBase64String([.. iv, .. aes.EncryptCbc(Encoding.UTF8.GetBytes(text), iv)]);
+			List<byte> all = new List<byte>(iv);
+			all.AddRange(aes.EncryptCbc(Encoding.UTF8.GetBytes(text), iv));
+			return Convert.ToBase64String(all.ToArray());
 		}
 	}
 

@@ -54,15 +54,4 @@ public static class SaveOrLoad
 		}
 		return data != null;
 	}
-
-	/// <summary>
-	/// Deletes the save file at path if there is one.
-	/// </summary>
-	public static void Delete(string path)
-	{
-		if (File.Exists(path))
-		{
-			File.Delete(path);
-		}
-	}
 }

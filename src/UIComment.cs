@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class UIComment : MonoSingleton<UIComment>
 {
-	public string url = "https://play.google.com/store/apps/details?id=com.example.magictowerstory";
+	public string url;
 	public GameObject rootGo;
 	public GameObject btnRate;
 	public GameObject btnLater;

@@ -45,12 +45,18 @@ public class UIForceResetStoryMode : MonoSingleton<UIForceResetStoryMode>
 	{
 		// Parts 0-6 are the story stages; part 7 is classic mode, which keeps its save.
 		var parts = GlobalManager.Instance.mapInfoList;
+		var files = new System.Collections.Generic.List<string> { "Save/Missions/mission.unity3d", "Save/Preferences/user.unity3d" };
 		for (int i = 0; i < parts.Count && i < 7; i++)
 		{
-			SaveOrLoad.Delete(Paths.savePath + "Save/" + parts[i].fileName + ".unity3d");
+			files.Add("Save/" + parts[i].fileName + ".unity3d");
 		}
-		SaveOrLoad.Delete(Paths.savePath + "Save/Missions/mission.unity3d");
-		SaveOrLoad.Delete(Paths.savePath + "Save/Preferences/user.unity3d");
+		foreach (string file in files)
+		{
+			if (System.IO.File.Exists(Paths.savePath + file))
+			{
+				System.IO.File.Delete(Paths.savePath + file);
+			}
+		}
 		UserManager.Instance.profile.ResetAllRoleLV();
 		UserManager.Instance.itemMgr.ResetDoorKeyNumber();
 		SettingMenu.DoNotSaveMissionsAndUserPrefs = true;

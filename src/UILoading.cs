@@ -27,8 +27,14 @@ public class UILoading : MonoBehaviour
 	/// </summary>
 	public static void DeleteClassicData()
 	{
-		SaveOrLoad.Delete(Paths.savePath + "Save/Classic/data.unity3d");
-		SaveOrLoad.Delete(Paths.savePath + "Save/" + GlobalManager.Instance.mapInfoList[ClassicPart].fileName + ".unity3d");
+		string[] files = { "Save/Classic/data.unity3d", "Save/" + GlobalManager.Instance.mapInfoList[ClassicPart].fileName + ".unity3d" };
+		foreach (string file in files)
+		{
+			if (System.IO.File.Exists(Paths.savePath + file))
+			{
+				System.IO.File.Delete(Paths.savePath + file);
+			}
+		}
 	}
 
 	void Start()
