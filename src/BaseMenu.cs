@@ -296,7 +296,8 @@ public class BaseMenu : UIMenu
     /// <summary>
     /// Shows the holding overlay, downloads the bundle, instantiates the prefab under
     /// panelMissionRoot, then calls Unload(false). That frees the bundle but keeps the object that
-    /// was just made. The extra frame lets the new panel initialise before ToMenu.
+    /// was just made. The extra frame lets the new panel initialise before ToMenu. Without a
+    /// bundle the overlay is closed and no panel opens.
     /// </summary>
     IEnumerator LoadMissionMenu()
     {
@@ -305,6 +306,12 @@ public class BaseMenu : UIMenu
         WWW www = new WWW(Paths.loadPath + "pnlmenumission.unity3d");
         yield return www;
         AssetBundle ab = www.assetBundle;
+        if (ab == null)
+        {
+            www.Dispose();
+            UIHolding.Open(false);
+            yield break;
+        }
         AssetBundleRequest rq = ab.LoadAsync("pnlmenumission", typeof(GameObject));
         yield return rq;
         GameObject p = rq.asset as GameObject;
@@ -312,6 +319,7 @@ public class BaseMenu : UIMenu
         missionMenu = go.GetComponent<MissionMenu>();
         p = null;
         ab.Unload(false);
+        www.Dispose();
         yield return 1;
         ToMenu(missionMenu);
         UIHolding.Open(false);
@@ -323,6 +331,12 @@ public class BaseMenu : UIMenu
         WWW www = new WWW(Paths.loadPath + "pnlitemshop.unity3d");
         yield return www;
         AssetBundle ab = www.assetBundle;
+        if (ab == null)
+        {
+            www.Dispose();
+            UIHolding.Open(false);
+            yield break;
+        }
         AssetBundleRequest rq = ab.LoadAsync("pnlitemshop", typeof(GameObject));
         yield return rq;
         GameObject p = rq.asset as GameObject;
@@ -330,6 +344,7 @@ public class BaseMenu : UIMenu
         itemShop = go.GetComponent<ShopMenu>();
         p = null;
         ab.Unload(false);
+        www.Dispose();
         yield return 1;
         ToMenu(itemShop);
         UIHolding.Open(false);
@@ -341,6 +356,12 @@ public class BaseMenu : UIMenu
         WWW www = new WWW(Paths.loadPath + "pnlgoldshop.unity3d");
         yield return www;
         AssetBundle ab = www.assetBundle;
+        if (ab == null)
+        {
+            www.Dispose();
+            UIHolding.Open(false);
+            yield break;
+        }
         AssetBundleRequest rq = ab.LoadAsync("pnlgoldshop", typeof(GameObject));
         yield return rq;
         GameObject p = rq.asset as GameObject;
@@ -348,6 +369,7 @@ public class BaseMenu : UIMenu
         goldShop = go.GetComponent<GlodShop>();
         p = null;
         ab.Unload(false);
+        www.Dispose();
         yield return 1;
         ToMenu(goldShop);
         UIHolding.Open(false);
@@ -359,6 +381,12 @@ public class BaseMenu : UIMenu
         WWW www = new WWW(Paths.loadPath + "pnldiamondshop.unity3d");
         yield return www;
         AssetBundle ab = www.assetBundle;
+        if (ab == null)
+        {
+            www.Dispose();
+            UIHolding.Open(false);
+            yield break;
+        }
         AssetBundleRequest rq = ab.LoadAsync("pnldiamondshop", typeof(GameObject));
         yield return rq;
         GameObject p = rq.asset as GameObject;
@@ -366,6 +394,7 @@ public class BaseMenu : UIMenu
         diamondShop = go.GetComponent<DiamondShop>();
         p = null;
         ab.Unload(false);
+        www.Dispose();
         yield return 1;
         ToMenu(diamondShop);
         UIHolding.Open(false);

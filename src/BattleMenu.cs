@@ -254,12 +254,12 @@ public class BattleMenu : MonoBehaviour
 	IEnumerator Start()
 	{
 		uMgr = MonoSingleton<UserManager>.Instance;
-		// Waits for UserManager. uMgr is read only once before this loop, so the loop does not see
-		// it appear later.
+		// Waits for UserManager, read again each frame until it appears.
 		yield return 2;
 		while (uMgr == null)
 		{
 			yield return 1;
+			uMgr = MonoSingleton<UserManager>.Instance;
 		}
 
 		int id = uMgr.profile.currentRole;

@@ -1144,6 +1144,8 @@ public class GameController : MonoSingleton<GameController>
         else
         {
           Debug.LogWarning("[Error] not find door go in map");
+          enabled = true;
+          baseMenu.SetBtnsActive(true);
         }
         /* clear node data in map current */
         nodeData.hashId = 0;
@@ -1238,6 +1240,8 @@ public class GameController : MonoSingleton<GameController>
         else
         {
           Debug.LogWarning("[Error] not find door go in map");
+          enabled = true;
+          baseMenu.SetBtnsActive(true);
         }
         nodeData.hashId = 0;
         nodeData.typeId = 0;

@@ -939,6 +939,7 @@ public class GameController2 : MonoSingleton<GameController2>
                 else
                 {
                     Debug.LogWarning(string.Format("[Error] Not Find Door Go In MapMgr's Door Dic x={0} y={1}", n.x, n.y));
+                    enabled = true;
                 }
 
                 n.typeId = 0;

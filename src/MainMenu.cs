@@ -399,12 +399,17 @@ public class MainMenu : UIMenu {
 	}
 
 	IEnumerator LoadItemShopMenu() {
-		// Holds the UI until the screen is shown; if the download or bundle fails, the coroutine
-		// stops early and the hold is never released.
+		// Holds the UI until the screen is shown; if the download or bundle fails, the hold is
+		// released and no screen opens.
 		UIHolding.Open(true);
 		WWW www = new WWW(Paths.loadPath + ItemShopMenuUrl);
 		yield return www;
 		AssetBundle ab = www.assetBundle;
+		if(ab == null) {
+			www.Dispose();
+			UIHolding.Open(false);
+			yield break;
+		}
 		AssetBundleRequest rq = ab.LoadAsync(ItemShopMenuPrefab,typeof(GameObject));
 		yield return rq;
 		GameObject p = rq.asset as GameObject;
@@ -414,6 +419,7 @@ public class MainMenu : UIMenu {
 		p = null;
 		// Unload(false) frees the bundle but keeps the created objects alive.
 		ab.Unload(false);
+		www.Dispose();
 		// Waits one frame so the new screen can run its startup before the switch.
 		yield return 1;		
 		ToMenu(itemShop);
@@ -425,6 +431,11 @@ public class MainMenu : UIMenu {
 		WWW www = new WWW(Paths.loadPath + GoldShopMenuUrl);
 		yield return www;
 		AssetBundle ab = www.assetBundle;
+		if(ab == null) {
+			www.Dispose();
+			UIHolding.Open(false);
+			yield break;
+		}
 		AssetBundleRequest rq = ab.LoadAsync(GoldShopMenuPrefab,typeof(GameObject));
 		yield return rq;
 		GameObject p = rq.asset as GameObject;
@@ -432,6 +443,7 @@ public class MainMenu : UIMenu {
 		goldShop = go.GetComponent<GlodShop>();
 		p = null;
 		ab.Unload(false);
+		www.Dispose();
 		yield return 1;		
 		ToMenu(goldShop);
 		UIHolding.Open(false);
@@ -442,6 +454,11 @@ public class MainMenu : UIMenu {
 		WWW www = new WWW(Paths.loadPath + DiamondShopMenuUrl);
 		yield return www;
 		AssetBundle ab = www.assetBundle;
+		if(ab == null) {
+			www.Dispose();
+			UIHolding.Open(false);
+			yield break;
+		}
 		AssetBundleRequest rq = ab.LoadAsync(DiamondShopMenuPrefab,typeof(GameObject));
 		yield return rq;
 		GameObject p = rq.asset as GameObject;
@@ -449,6 +466,7 @@ public class MainMenu : UIMenu {
 		diamondShop = go.GetComponent<DiamondShop>();
 		p = null;
 		ab.Unload(false);
+		www.Dispose();
 		yield return 1;		
 		ToMenu(diamondShop);
 		UIHolding.Open(false);
@@ -459,6 +477,11 @@ public class MainMenu : UIMenu {
 		WWW www = new WWW(Paths.loadPath + MissionMenuUrl);
 		yield return www;
 		AssetBundle ab = www.assetBundle;
+		if(ab == null) {
+			www.Dispose();
+			UIHolding.Open(false);
+			yield break;
+		}
 		AssetBundleRequest rq = ab.LoadAsync(MissionMenuPrefab,typeof(GameObject));
 		yield return rq;
 		GameObject p = rq.asset as GameObject;
@@ -466,6 +489,7 @@ public class MainMenu : UIMenu {
 		missionMenu = go.GetComponent<MissionMenu>();
 		p = null;
 		ab.Unload(false);
+		www.Dispose();
 		yield return 1;		
 		ToMenu(missionMenu);
 		UIHolding.Open(false);
@@ -542,7 +566,7 @@ public class MainMenu : UIMenu {
 				if(!Versions.isFree){
 					// If the gift menu is open, it passes control to the stage menu itself; in
 					// every branch the flag is cleared so this only happens once.
-					if(giftMenu.openState == OpenState.Opened){
+					if(giftMenu != null && giftMenu.openState == OpenState.Opened){
 						giftMenu.ToMenu(stageMenu);
 						BattleManager.openStageMenuInMainMenuScene = false;
 					}else{

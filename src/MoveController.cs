@@ -173,6 +173,8 @@ public class MoveController : MonoBehaviour {
 	/// </summary>
 	void MoveNext(){
 		var from = current;
+		// Without a node under the target the walk stops before it begins.
+		if(from == null){ StopMove(); return; }
 		to = cachePath[0];
 		cachePath.RemoveAt(0);
 

@@ -932,12 +932,16 @@ public class RoleMenu : UIMenu {
 			Equipment e = userMgr.equipMgr.GetEquipmentInDB(spi.key);
 			if (e != null) {
 				equipmentTip.UpdatePanel(spi, UIEquipmentTip.State.Accept);
+			} else {
+				return;
 			}
 		} else {
 			StringPairInt spi = userMgr.profile.equipmentsInBag[eib.inBagIndex];
 			Equipment e = userMgr.equipMgr.GetEquipmentInDB(spi.key);
 			if (e != null) {
 				equipmentTip.UpdatePanel(spi, UIEquipmentTip.State.SellOrEquip);
+			} else {
+				return;
 			}
 		}
 		
@@ -971,6 +975,7 @@ public class RoleMenu : UIMenu {
 			case EquipmentType.Unknown: {
 				isInvalid = true;
 				Debug.LogWarning(string.Format("Key = {0}, Type = {1}", newSpi.key, ep.equipmentType));
+				OnResume();
 				break;
 			}
 			case EquipmentType.Head: {
@@ -994,8 +999,7 @@ public class RoleMenu : UIMenu {
 				break;
 			}
 		}
-		// With an Unknown type nothing was equipped, so the bag is left untouched and the menu
-		// stays paused.
+		// With an Unknown type nothing was equipped, so the bag is left untouched.
 		if (!isInvalid) {
 			// The new piece leaves the bag before the old piece is put back. This keeps the bag
 			// index of the new piece from being used after the bag shifts.

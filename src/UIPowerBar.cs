@@ -30,7 +30,7 @@ public class UIPowerBar : MonoBehaviour
 		                                       "oncomplete", "Finished"));
 	}
 	
-	void UpdateSprite(int cur)
+	void UpdateSprite(float cur)
 	{
 		spPower.fillAmount = cur * 0.01f;
 	}

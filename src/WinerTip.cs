@@ -159,28 +159,28 @@ public class WinerTip : MonoSingleton<WinerTip> {
 		labDefUp.text = "0";
 	}
 	
-	void UpdateExpLabel(int exp) {
-		labExpUp.text = exp.ToString();
+	void UpdateExpLabel(float exp) {
+		labExpUp.text = Mathf.RoundToInt(exp).ToString();
 	}
 	
-	void UpdateGlodLabel(int glod) {
-		labGlodUp.text = glod.ToString();
+	void UpdateGlodLabel(float glod) {
+		labGlodUp.text = Mathf.RoundToInt(glod).ToString();
 	}
 
-	void UpdateLvLabel(int lv) {
-		labLvUp.text = lv.ToString();
+	void UpdateLvLabel(float lv) {
+		labLvUp.text = Mathf.RoundToInt(lv).ToString();
 	}
 	
-	void UpdateHpLabel(int hp) {
-		labHpUp.text = hp.ToString();
+	void UpdateHpLabel(float hp) {
+		labHpUp.text = Mathf.RoundToInt(hp).ToString();
 	}
 	
-	void UpdateAtkLabel(int atk) {
-		labAtkUp.text = atk.ToString();
+	void UpdateAtkLabel(float atk) {
+		labAtkUp.text = Mathf.RoundToInt(atk).ToString();
 	}
 	
-	void UpdateDefLabel(int def) {
-		labDefUp.text = def.ToString();
+	void UpdateDefLabel(float def) {
+		labDefUp.text = Mathf.RoundToInt(def).ToString();
 	}
 	
 	void OnFinished() {

@@ -68,6 +68,7 @@ public class BattleTests
 		Story.Until(() => Btns().Length == 0);
 		Assert.Equal(10 * taps, bar.curPower);
 		Story.Until(Ready);
+		Assert.Equal(0.1f * taps, bar.spPower.fillAmount, 3);
 		Assert.Equal(500 - 28, MonsterHp());
 
 		// One tap at once, the rest left to run out (state 2): the attack is 28 x 0.6.

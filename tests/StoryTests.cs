@@ -349,6 +349,13 @@ public class StoryTests
 		Assert.Equal("MissionMenu", UIMenu.current.GetType().Name);
 		Play.Do("click btnBack", "wait 1");
 		Assert.Equal("BaseMenu", UIMenu.current.GetType().Name);
+
+		// Without the mission bundle no screen opens, and the HUD answers again.
+		Story.Enter();
+		var bundles = (System.Collections.IDictionary)typeof(Engine).GetField("prefabBuilders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		bundles.Remove("pnlmenumission");
+		Play.Do("click btnMission", "wait 1", "click btnShop", "wait 1");
+		Assert.Equal("ShopMenu", UIMenu.current.GetType().Name);
 	}
 
 	// Every stage the stage menu opens (parts 1-6) loads its floor with its boss on it.

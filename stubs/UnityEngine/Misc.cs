@@ -84,7 +84,7 @@ namespace UnityEngine
 	}
 
 	// The bundle is named after the url's file name; it is done one frame later and holds the prefab registered under that name.
-	public class WWW
+	public class WWW : IDisposable
 	{
 		readonly string bundle;
 		readonly int frame = Engine.frameCount;
@@ -92,6 +92,7 @@ namespace UnityEngine
 		public WWW(string url) { bundle = Path.GetFileNameWithoutExtension(url); }
 		internal bool isDone { get { return Engine.frameCount > frame; } }
 		public AssetBundle assetBundle { get { return !Engine.HasPrefab(bundle) ? null : loaded ?? (loaded = new AssetBundle { name = bundle }); } }
+		public void Dispose() { loaded = null; }
 	}
 
 	public class AssetBundle : Object

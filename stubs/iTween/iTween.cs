@@ -42,7 +42,7 @@ public class iTween : MonoBehaviour
 		Launch(target, Kind.Scale, args);
 	}
 
-	/// <summary>Counts from "from" to "to" (ints when "from" is an int), sending each value with onupdate.</summary>
+	/// <summary>Counts from "from" to "to" as floats (int bounds too), sending each value with onupdate.</summary>
 	public static void ValueTo(GameObject target, Hashtable args)
 	{
 		Launch(target, Kind.Value, args);
@@ -130,7 +130,7 @@ public class iTween : MonoBehaviour
 				break;
 			case Kind.Value:
 				float v = from + (to - from) * e;
-				Send("onupdate", args["from"] is int ? (object)Mathf.RoundToInt(v) : v);
+				Send("onupdate", v);
 				break;
 			case Kind.Punch:
 				transform.localPosition = points[0] + points[1] * ((float)Math.Sin(p * Math.PI * 4.0) * (1f - p));
