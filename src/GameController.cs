@@ -371,10 +371,10 @@ public class GameController : MonoSingleton<GameController>
           var profileMgr = MonoSingleton<GlobalManager>.Instance.eventMgr;
           if (profileMgr != null)
           {
-            EventProfile typeProfile = null;
-            if (profileMgr.GetProfile<EventProfile>(wantTo.hashId, out typeProfile))
+            EventProfile eventProfile = null;
+            if (profileMgr.GetProfile<EventProfile>(wantTo.hashId, out eventProfile))
             {
-              switch (typeProfile.eventType)
+              switch (eventProfile.eventType)
               {
                 case EventProfile.EType.Error:
                   break;
@@ -594,8 +594,7 @@ public class GameController : MonoSingleton<GameController>
                         MonoSingleton<DialogBox>.Instance.onDialogFinished = () =>
                         {
                           int needToPay = npcProfile.costDiamondAmount;
-                          bool dialogRet = MonoSingleton<UserManager>.Instance.profile.diamond >= needToPay;
-                          if(dialogRet)
+                          if(MonoSingleton<UserManager>.Instance.profile.diamond >= needToPay)
                           {
                             MonoSingleton<GenericTip>.Instance.SetType(Localization.Get("k596"), Localization.Get("k584") + " -" + needToPay, GenericTip.TipType.CancelOrAccept);
                             MonoSingleton<GenericTip>.Instance.onAccept = () =>
@@ -1281,12 +1280,12 @@ public class GameController : MonoSingleton<GameController>
         // one frame so the new map can draw first.
         guiFader.Fade(true, 0.2f, () =>
           {
-            Node n = AStarManager.Instance.map.Get(entranceNd.x, entranceNd.y);
-            Node b = AStarManager.Instance.map.Get(bornNd.x, bornNd.y);
+            Node entranceNode = AStarManager.Instance.map.Get(entranceNd.x, entranceNd.y);
+            Node bornNode = AStarManager.Instance.map.Get(bornNd.x, bornNd.y);
 
             // The facing direction points from the target entrance node to the birth node, so the
             // hero faces away from the entrance.
-            SwitchMap(connectMap, bornNd, MoveController.GetDirection(n, b));
+            SwitchMap(connectMap, bornNd, MoveController.GetDirection(entranceNode, bornNode));
 
             // wait one frame before fading back in
             this.YieldOneFrame(() =>
@@ -1593,14 +1592,14 @@ public class GameController : MonoSingleton<GameController>
               EventDelegate.Callback UseRebirthCrossAccepter = () =>
               {
                 /* jump to main menu, or use rebirth stone */
-                int rebirthStoneNumber = MonoSingleton<UserManager>.Instance.itemMgr.GetItemNumber(1100);
+                int rebirthStoneNumber = MonoSingleton<UserManager>.Instance.itemMgr.GetItemNumber(Def.RebirthCross);
                 if (rebirthStoneNumber > 0)
                 {
                   MonoSingleton<GenericTip>.Instance.SetType(Localization.Get("k596"), Localization.Get("k633"), GenericTip.TipType.CancelOrAccept);
                   MonoSingleton<GenericTip>.Instance.onAccept = () =>
                   {
                     MonoSingleton<UserManager>.Instance.itemMgr.UseItem("ChongShengShiZiJia");
-                    MonoSingleton<UserManager>.Instance.itemMgr.UpdateItemNumber(1100, -1);
+                    MonoSingleton<UserManager>.Instance.itemMgr.UpdateItemNumber(Def.RebirthCross, -1);
                     MonoSingleton<GenericTip>.Instance.onCloseFinished = () =>
                     {
                       enabled = true;
