@@ -1,6 +1,5 @@
 /// <summary>
-/// Map animation states of RoleAnimInMap, as ints because the classic controller passes the same
-/// values as literals.
+/// Map animation states of RoleAnimInMap, as ints.
 /// </summary>
 public static class AnimType
 {

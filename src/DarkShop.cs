@@ -62,11 +62,11 @@ public class DarkShop : MonoBehaviour {
 
 	void CheckForAccept() {
 		// Passing zero reads the current diamond total without changing it.
-		int hasDiamond = UserManager.Instance.UpdateDiamond(0);
+		int diamonds = UserManager.Instance.UpdateDiamond(0);
 		// The menu stays paused while the tip is up and resumes only when the tip finishes
 		// closing.
 		PauseHelper.Pause(rootGo);
-		if ( hasDiamond >= pays[click] ) {
+		if ( diamonds >= pays[click] ) {
 			tip.SetType(Localization.Get("k596"), Localization.Get("k584") + "-" + pays[click], GenericTip.TipType.CancelOrAccept);
 			tip.onCancel = delegate () {
 				tip.Open(false);

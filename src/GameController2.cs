@@ -373,7 +373,7 @@ public class GameController2 : MonoSingleton<GameController2>
                     // The mover callbacks are reassigned on every click, so they always point at
                     // this controller's handlers for the path being started.
                     GlobalManager.mover.toNextBegin = (f,t)=>{
-                        GlobalManager.playerAnim.SetState(1, MoveController.GetDirection(f,t));
+                        GlobalManager.playerAnim.SetState(AnimType.Walk, MoveController.GetDirection(f,t));
                     };
 
                     GlobalManager.mover.toNextEnd = ToNextContinue;
@@ -383,9 +383,9 @@ public class GameController2 : MonoSingleton<GameController2>
                         // A negative direction means there is no direction and is ignored.
                         if (newDir < 0)
                             return;
-                        if (newDir != GlobalManager.playerAnim.direction || GlobalManager.playerAnim.animType != 1)
+                        if (newDir != GlobalManager.playerAnim.direction || GlobalManager.playerAnim.animType != AnimType.Walk)
                         {
-                            GlobalManager.playerAnim.SetState(1, newDir);
+                            GlobalManager.playerAnim.SetState(AnimType.Walk, newDir);
                         }
                     };
 
@@ -418,7 +418,7 @@ public class GameController2 : MonoSingleton<GameController2>
     bool ToNextAble(AStar.Node nStayIn,AStar.Node nWantTo){
 
         NodeData wantTo = MapData.current.nodeDatas[nWantTo.x, nWantTo.y];
-        bool mayReset = true;
+        bool mayEnter = true;
 		
         switch (wantTo.typeId)
         {
@@ -434,7 +434,7 @@ public class GameController2 : MonoSingleton<GameController2>
                     Application.Quit();
                 }
                 break;
-            case 2:
+            case (int)NodeType.Door:
                 switch (wantTo.hashId)
                 {
                     case (int)DoorColor.Blue:
@@ -444,7 +444,7 @@ public class GameController2 : MonoSingleton<GameController2>
                         {
                             // The codes passed are 1 blue, 2 yellow, 3 red, matching
                             // OpenTipAskForOpenDoor.
-                            OpenTipAskForOpenDoor(1, wantTo);
+                            OpenTipAskForOpenDoor((int)DoorColor.Blue, wantTo);
                         }
                         else
                         {
@@ -454,7 +454,7 @@ public class GameController2 : MonoSingleton<GameController2>
                     case (int)DoorColor.Red:
                         if (UpdateProperty(ClassicModeProperties.RED, 0) > 0)
                         {
-                            OpenTipAskForOpenDoor(3, wantTo);
+                            OpenTipAskForOpenDoor((int)DoorColor.Red, wantTo);
                         }
                         else
                         {
@@ -464,7 +464,7 @@ public class GameController2 : MonoSingleton<GameController2>
                     case (int)DoorColor.Yellow:
                         if (UpdateProperty(ClassicModeProperties.YELLOW, 0) > 0)
                         {
-                            OpenTipAskForOpenDoor(2, wantTo);
+                            OpenTipAskForOpenDoor((int)DoorColor.Yellow, wantTo);
                         }
                         else
                         {
@@ -477,22 +477,22 @@ public class GameController2 : MonoSingleton<GameController2>
                         break;
                 }
                 // Door nodes always stop movement, whether or not a key is held.
-                mayReset = false;
+                mayEnter = false;
                 break;
-            case 3:
+            case (int)NodeType.Item:
                 
                 break;
-            case 4:
+            case (int)NodeType.Monster:
                 MonsterProfile mp = null;
                 if (GlobalManager.Instance.monsterMgr.GetProfile<MonsterProfile>(wantTo.hashId, out mp))
                 {
                     //Have Found The Monster Profile
-                    Role m = UserManager.Instance.GetMonsterInDB(mp.monsterKey);//DB
-                    if (m != null)
+                    Role monster = UserManager.Instance.GetMonsterInDB(mp.monsterKey);//DB
+                    if (monster != null)
                     {
                         // Only the first profile of the monster role is used for the win check and
                         // the battle.
-                        RoleProfile fight = m.profileList[0];
+                        RoleProfile fight = monster.profileList[0];
                         if (CanWin(fight))
                         {
                             OpenTipAskForBattle(fight, wantTo);
@@ -511,12 +511,12 @@ public class GameController2 : MonoSingleton<GameController2>
                 }
                 // Monster nodes stop movement even when no monster profile is found for the
                 // hashId.
-                mayReset = false;
+                mayEnter = false;
                 break;
-            case 5:
+            case (int)NodeType.Walk:
 
                 break;
-            case 6:
+            case (int)NodeType.NPC:
                 NPCProfile np = null; 
                 if (GlobalManager.Instance.npcMgr.GetProfile<NPCProfile>(wantTo.hashId, out np))
                 {
@@ -722,9 +722,9 @@ public class GameController2 : MonoSingleton<GameController2>
                     Debug.LogWarning("Node Type Is NPC But Not Find The NPC Data IN DB");
                     Application.Quit();
                 }
-                mayReset = false;
+                mayEnter = false;
                 break;
-            case 7:
+            case (int)NodeType.Event:
                 EventProfile ep = null; 
                 if (GlobalManager.Instance.eventMgr.GetProfile<EventProfile>(wantTo.hashId, out ep))
                 {
@@ -751,7 +751,7 @@ public class GameController2 : MonoSingleton<GameController2>
                             s2.Open(true);
                             // Of the event types, only a shop event stops movement. Every other
                             // type lets the hero pass.
-                            mayReset = false;
+                            mayEnter = false;
                             break;
                     }
                 }
@@ -762,11 +762,11 @@ public class GameController2 : MonoSingleton<GameController2>
         }
 		
         // When blocked, the hero is set to idle, facing the node it tried to enter.
-        if(!mayReset){
-            GlobalManager.playerAnim.SetState(0, MoveController.GetDirection(nStayIn, nWantTo));
+        if(!mayEnter){
+            GlobalManager.playerAnim.SetState(AnimType.Idle, MoveController.GetDirection(nStayIn, nWantTo));
         }
         sMenu.UpdatePanel();
-        return mayReset;
+        return mayEnter;
     }
 
     /// <summary>
@@ -789,7 +789,7 @@ public class GameController2 : MonoSingleton<GameController2>
 
         sMenu.UpdatePanel();
 
-        GlobalManager.playerAnim.SetState(0, dir);
+        GlobalManager.playerAnim.SetState(AnimType.Idle, dir);
     }
 
     //Tip Types
@@ -884,15 +884,15 @@ public class GameController2 : MonoSingleton<GameController2>
         // removal.
         gTiper.onAccept = delegate()
         {
-            if (color == 1)
+            if (color == (int)DoorColor.Blue)
             {
                 UpdateProperty(ClassicModeProperties.BLUE, -1);
             }
-            else if (color == 3)
+            else if (color == (int)DoorColor.Red)
             {
                 UpdateProperty(ClassicModeProperties.RED, -1);
             }
-            else if (color == 2)
+            else if (color == (int)DoorColor.Yellow)
             {
                 UpdateProperty(ClassicModeProperties.YELLOW, -1);
             }
@@ -967,7 +967,7 @@ public class GameController2 : MonoSingleton<GameController2>
         string tipString = string.Empty;
         switch (nd.typeId)
         {
-            case 3:
+            case (int)NodeType.Item:
                 //Item 
 
                 ItemProfile ip = null;
@@ -1099,7 +1099,7 @@ public class GameController2 : MonoSingleton<GameController2>
                 nd.hashId = 0;
                 sMenu.UpdatePanel();
                 break;
-            case 5:
+            case (int)NodeType.Walk:
                 //Transmission Entrance
 
                 string mapName = nd.toMap;
@@ -1173,7 +1173,7 @@ public class GameController2 : MonoSingleton<GameController2>
         // switch sets its own facing in SwitchMap.
         if (ToNextContinue(GlobalManager.mover.current))
         {
-            GlobalManager.playerAnim.animType = 0;
+            GlobalManager.playerAnim.animType = AnimType.Idle;
         }
     }
 }
