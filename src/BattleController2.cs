@@ -56,13 +56,13 @@ public class BattleController2 : MonoBehaviour
 		if(m_hp <= 0)	return;
 		int p_atk = g2.UpdateProperty(ClassicModeProperties.ATK, 0);
 		int p_def = g2.UpdateProperty(ClassicModeProperties.DEF, 0);
-		int p_dere = 0;
+		int p_damageTaken = 0;
 		int m_atk = monsterRP.damage;
 		int m_def = monsterRP.defence;
 		
 		// When skipping from the player's turn, the monster's coming counterattack is counted
 		// first.
-		if(inPlayerTurn)	p_dere += Mathf.Max(0, m_atk - p_def);
+		if(inPlayerTurn)	p_damageTaken += Mathf.Max(0, m_atk - p_def);
 
 		// Assumes the player's attack beats the monster's defence; if it doesn't, m_hp never falls
 		// and the loop never ends.
@@ -72,25 +72,25 @@ public class BattleController2 : MonoBehaviour
 			if(m_hp <= 0)	break;	
 			// As in the turn-by-turn path, a hit is never below zero; the total is not capped at
 			// the player's HP.
-			p_dere += Mathf.Max(0, m_atk - p_def);	
+			p_damageTaken += Mathf.Max(0, m_atk - p_def);	
 		}
 
-		g2.UpdateProperty(ClassicModeProperties.HP, -p_dere);
+		g2.UpdateProperty(ClassicModeProperties.HP, -p_damageTaken);
 		MonoExtend.YieldSeconds(this, timePerTurn, Win);
 	}
 	
-	public void BeginBattleInMap(RoleProfile monsterRP, NodeData n)
+	public void BeginBattleInMap(RoleProfile monsterRP, NodeData node)
 	{
-		monsterNd = n;
+		monsterNd = node;
 		// Works on a copy so the shared profile's health isn't changed.
 		this.monsterRP = monsterRP.Clone();
 		
-		MonsterProfile temp = null;
-		if(MonoSingleton<GlobalManager>.Instance.monsterMgr.GetProfile<MonsterProfile>(n.hashId, out temp))
+		MonsterProfile profile = null;
+		if(MonoSingleton<GlobalManager>.Instance.monsterMgr.GetProfile<MonsterProfile>(node.hashId, out profile))
 		{
-			if(GlobalManager.mapMgr.activeMonsterGo.ContainsKey(n))
+			if(GlobalManager.mapMgr.activeMonsterGo.ContainsKey(node))
 			{
-				GameObject monsterPrefab = GlobalManager.mapMgr.activeMonsterGo[n];
+				GameObject monsterPrefab = GlobalManager.mapMgr.activeMonsterGo[node];
 				monsterGo = NGUITools.AddChild(locationLeft, monsterPrefab);
 				NGUITools.SetLayer(locationLeft, LayerMask.NameToLayer("SpineUI"));
 			}

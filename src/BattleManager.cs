@@ -148,14 +148,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
     private bool inPlayerTurn
     {
-        get { return inTurn == 0; }
+        get { return inTurn == Def.playerTurn; }
     }
 
     private bool inTutorial
     {
         // A stored value of 1 means the tutorial battle. SetupTutorialStep moves it to 2 once the
         // battle ends.
-        get { return PlayerPrefs.HasKey("MtwyTutorialKey") && PlayerPrefs.GetInt("MtwyTutorialKey") == 1; }
+        get { return PlayerPrefs.HasKey("MtwyTutorialKey") && PlayerPrefs.GetInt("MtwyTutorialKey") == Def.EnterBattle; }
     }
 
 
@@ -207,7 +207,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         // Static battle state outlives a single fight, so it is reset before every battle.
         lastDamage = 0;
         turns = 0;
-        inTurn = 0;
+        inTurn = Def.playerTurn;
         leftK = leftKey;
         rightK = rightKey;
         bossBattle = rightK == bossName;
@@ -311,11 +311,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
     /// </summary>
     private bool IsInBuff(bool left, BattleEventTypes t)
     {
-        var temp = left ? leftBuffs : rightBuffs;
+        var buffs = left ? leftBuffs : rightBuffs;
         List<BattleEventData> skillEndEvents = null;
-        for (int i = 0, max = temp.Count; i < max; i++)
+        for (int i = 0, max = buffs.Count; i < max; i++)
         {
-            skillEndEvents = temp[i].buff.skillEndEvents;
+            skillEndEvents = buffs[i].buff.skillEndEvents;
             for (int j = 0, max2 = skillEndEvents.Count; j < max2; j++)
             {
                 if (skillEndEvents[j].type == t) return true;
@@ -343,26 +343,26 @@ public class BattleManager : MonoSingleton<BattleManager> {
         
     }
 
-    private bool GetBuffTokenPrefab(string n, out GameObject prefab)
+    private bool GetBuffTokenPrefab(string prefabName, out GameObject prefab)
     {
-        return GetGameObjectInList(buffTokenPrefabs, n, out prefab);
+        return GetGameObjectInList(buffTokenPrefabs, prefabName, out prefab);
     }
 
-    private bool GetBuffFxPrefab(string n, out GameObject prefab)
+    private bool GetBuffFxPrefab(string prefabName, out GameObject prefab)
     {
-        return GetGameObjectInList(buffFxPrefabs, n, out prefab);
+        return GetGameObjectInList(buffFxPrefabs, prefabName, out prefab);
     }
 
     /// <summary>
     /// Returns the first prefab whose name matches exactly. On no match it returns false with go
     /// set to null.
     /// </summary>
-    private bool GetGameObjectInList(List<GameObject> list,string n, out GameObject go)
+    private bool GetGameObjectInList(List<GameObject> list,string prefabName, out GameObject go)
     {
         go = null;
         for (int i = 0, max = list.Count; i < max; i++)
         {
-            if (list[i].name == n)
+            if (list[i].name == prefabName)
             {
                 go = list[i];
                 return true;
@@ -400,8 +400,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
     /// </summary>
     private void HandleSpineEvents(Spine.AnimationState state, int trackIndex, Spine.Event e)
     {
-        string n = e.Data.Name;
-        switch (n)
+        switch (e.Data.Name)
         {
             case "combo":
 
@@ -499,8 +498,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
     /// </summary>
     private void ColorDmgAffect(ref int dmg)
     {
-        if(color == 1) dmg = Mathf.RoundToInt(dmg * 0.8f);
-        else if (color == 2) dmg = Mathf.RoundToInt(dmg * 0.6f);
+        if(color == Def.yellow) dmg = Mathf.RoundToInt(dmg * 0.8f);
+        else if (color == Def.red) dmg = Mathf.RoundToInt(dmg * 0.6f);
 
         color = -1;
     }
@@ -532,7 +531,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
     /// </summary>
     private void ApplyOffsetDmgAffect(ref int dmg)
     {
-        var tempEffect = new List<BuffC>();
+        var brokenShields = new List<BuffC>();
         for (int i = 0, max = leftBuffs.Count; i < max; i++)
         {
             BuffC buffC = leftBuffs[i];
@@ -564,7 +563,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                             skillData.attackTurns = 0;
                         }
 
-                        if (bed.intValue <= 0 && !tempEffect.Contains(buffC)) tempEffect.Add(buffC);
+                        if (bed.intValue <= 0 && !brokenShields.Contains(buffC)) brokenShields.Add(buffC);
 
                         break;
                 }
@@ -573,9 +572,9 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         // Removal is deferred until after the loops so leftBuffs is not changed while it is being
         // iterated.
-        for (int i = 0, max = tempEffect.Count; i < max; i++)
+        for (int i = 0, max = brokenShields.Count; i < max; i++)
         {
-            BuffC buffC = tempEffect[i];
+            BuffC buffC = brokenShields[i];
             leftBuffs.Remove(buffC);
             buffC.Delete();
         }
@@ -596,7 +595,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
     {
         if (!inPlayerTurn) return;
 
-        var temp = leftBuffs;
+        var buffs = leftBuffs;
         var attacker = leftProfile;
         MonoSingleton<UserManager>.Instance.UpdateRoleDamageAndDefence();
 
@@ -604,11 +603,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
         List<BattleEventData> events = null;
         BattleEventData e = null;
 
-        for (int i = 0, max = temp.Count; i < max; i++)
+        for (int i = 0, max = buffs.Count; i < max; i++)
         {
-            buff = temp[i].buff;
+            buff = buffs[i].buff;
             // A skill's entries share one clone (one per event): its events count once.
-            if (temp.FindIndex(b => b.buff == buff) < i) continue;
+            if (buffs.FindIndex(b => b.buff == buff) < i) continue;
             events = buff.skillEndEvents;
 
             for (int j = 0, max2 = events.Count; j < max2; j++)
@@ -641,14 +640,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
     /// </summary>
     private void CleanDeadBuff()
     {
-        var temp = inPlayerTurn ? leftBuffs : rightBuffs;
+        var buffs = inPlayerTurn ? leftBuffs : rightBuffs;
         var table = inPlayerTurn ? leftTable : rightTable;
-        for (int i = temp.Count - 1; i >= 0; i--)
+        for (int i = buffs.Count - 1; i >= 0; i--)
         {
-            var buffC = temp[i];
+            var buffC = buffs[i];
             if (buffC.buff.attackTurns <= 0)
             {
-                temp.RemoveAt(i);
+                buffs.RemoveAt(i);
                 buffC.Delete();
             }
         }
@@ -710,14 +709,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
                     {
                         if (!IsFreezing(false))
                         {
-                            var breakOutEvnet = new BattleEventData();
-                            breakOutEvnet.type = BattleEventTypes.AttackTimesDown;
+                            var freezeEvent = new BattleEventData();
+                            freezeEvent.type = BattleEventTypes.AttackTimesDown;
                             var skillEnd = new GameObject("freezing buff in rightBuffList").AddComponent<SkillData>();
                             skillEnd.attackTurns = 1;
-                            skillEnd.skillEndEvents.Add(breakOutEvnet);
-                            GameObject tokenPrefab = null;
+                            skillEnd.skillEndEvents.Add(freezeEvent);
+                            GameObject fxPrefab = null;
                             GameObject fx = null;
-                            if (GetBuffFxPrefab("freezing", out tokenPrefab)) fx = Instantiate(tokenPrefab, fxCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(rightLocation.position)), Quaternion.identity) as GameObject;
+                            if (GetBuffFxPrefab("freezing", out fxPrefab)) fx = Instantiate(fxPrefab, fxCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(rightLocation.position)), Quaternion.identity) as GameObject;
                             rightBuffs.Add(new BuffC(skillEnd, null, fx));
                         }
                     }
@@ -749,14 +748,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
                         {
                             if (!IsFreezing(true))
                             {
-                                var breakOutEvnet = new BattleEventData();
-                                breakOutEvnet.type = BattleEventTypes.AttackTimesDown;
+                                var freezeEvent = new BattleEventData();
+                                freezeEvent.type = BattleEventTypes.AttackTimesDown;
                                 var skillEnd = new GameObject("freezing buff in leftBuffList").AddComponent<SkillData>();
                                 skillEnd.attackTurns = 1;
-                                skillEnd.skillEndEvents.Add(breakOutEvnet);
-                                GameObject tokenPrefab = null;
+                                skillEnd.skillEndEvents.Add(freezeEvent);
+                                GameObject fxPrefab = null;
                                 GameObject fx = null;
-                                if (GetBuffFxPrefab("freezing", out tokenPrefab)) fx = Instantiate(tokenPrefab, fxCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(leftLocation.position)), Quaternion.identity) as GameObject;
+                                if (GetBuffFxPrefab("freezing", out fxPrefab)) fx = Instantiate(fxPrefab, fxCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(leftLocation.position)), Quaternion.identity) as GameObject;
                                 leftBuffs.Add(new BuffC(skillEnd, null, fx));
                             }
                         }
@@ -790,14 +789,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
                             {
                                 if (!IsFreezing(false))
                                 {
-                                    var breakOutEvnet = new BattleEventData();
-                                    breakOutEvnet.type = BattleEventTypes.AttackTimesDown;
+                                    var freezeEvent = new BattleEventData();
+                                    freezeEvent.type = BattleEventTypes.AttackTimesDown;
                                     var skillEnd = new GameObject("freezing buff in rightBuffList").AddComponent<SkillData>();
                                     skillEnd.attackTurns = 1;
-                                    skillEnd.skillEndEvents.Add(breakOutEvnet);
-                                    GameObject tokenPrefab = null;
+                                    skillEnd.skillEndEvents.Add(freezeEvent);
+                                    GameObject fxPrefab = null;
                                     GameObject fx = null;
-                                    if (GetBuffFxPrefab("freezing", out tokenPrefab)) fx = Instantiate(tokenPrefab, fxCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(rightLocation.position)), Quaternion.identity) as GameObject;
+                                    if (GetBuffFxPrefab("freezing", out fxPrefab)) fx = Instantiate(fxPrefab, fxCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(rightLocation.position)), Quaternion.identity) as GameObject;
                                     rightBuffs.Add(new BuffC(skillEnd, null, fx));
                                 }
                             }
@@ -846,21 +845,21 @@ public class BattleManager : MonoSingleton<BattleManager> {
                         //reset paras
                         if(existsBuffSkill.affectOverlay)
                         {
-                            var temp1 = existsBuffSkill.skillEndEvents;
-                            var temp2 = leftR.firstSkill.skillEndEvents;
-                            for (int i = 0, max = temp1.Count; i < max; i++)
+                            var existsEvents = existsBuffSkill.skillEndEvents;
+                            var firstSkillEvents = leftR.firstSkill.skillEndEvents;
+                            for (int i = 0, max = existsEvents.Count; i < max; i++)
                             {
-                                var t = temp2[i];
+                                var t = firstSkillEvents[i];
                                 // Role 2's shield is recomputed rather than added. The value is
                                 // the base plus (level-1) × round(floatValue); for example, base
                                 // 50, float 10 and level 4 give 80.
-                                if (t.type == BattleEventTypes.OffsetDamage && MonoSingleton<UserManager>.Instance.profile.currentRole == 2)
-                                    temp1[i].intValue = temp2[i].intValue + (leftProfile.skillList[0].val - 1) * Mathf.RoundToInt(temp2[i].floatValue);
+                                if (t.type == BattleEventTypes.OffsetDamage && MonoSingleton<UserManager>.Instance.profile.currentRole == (int)RoleProfile.RoleName.Mary)
+                                    existsEvents[i].intValue = firstSkillEvents[i].intValue + (leftProfile.skillList[0].val - 1) * Mathf.RoundToInt(firstSkillEvents[i].floatValue);
                                 else
                                 {
                                     // Other events stack their values onto the existing buff.
-                                    temp1[i].floatValue += temp2[i].floatValue;
-                                    temp1[i].intValue += temp2[i].intValue;
+                                    existsEvents[i].floatValue += firstSkillEvents[i].floatValue;
+                                    existsEvents[i].intValue += firstSkillEvents[i].intValue;
                                 }
                             }
                         }
@@ -881,7 +880,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                             switch (e.type)
                             {
                                 case BattleEventTypes.OffsetDamage:
-                                    if (MonoSingleton<UserManager>.Instance.profile.currentRole == 2)
+                                    if (MonoSingleton<UserManager>.Instance.profile.currentRole == (int)RoleProfile.RoleName.Mary)
                                     {
                                         // Same scaling as above for a fresh role 2 shield. The
                                         // shield effect object's name is what BuffTurnsCounter
@@ -891,7 +890,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                                     }
                                     break;
                                 case BattleEventTypes.DamageUp:
-                                    if (MonoSingleton<UserManager>.Instance.profile.currentRole == 0)
+                                    if (MonoSingleton<UserManager>.Instance.profile.currentRole == (int)RoleProfile.RoleName.Miller)
                                     {                                    
                                         if (GetBuffTokenPrefab("dmgUp", out tokenPrefab))
                                         {
@@ -901,7 +900,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                                     }
                                     break;
                                 case BattleEventTypes.DefenceUp:
-                                    if (MonoSingleton<UserManager>.Instance.profile.currentRole == 0)
+                                    if (MonoSingleton<UserManager>.Instance.profile.currentRole == (int)RoleProfile.RoleName.Miller)
                                     {                                    
                                         if (GetBuffTokenPrefab("defUp", out tokenPrefab))
                                         {
@@ -944,14 +943,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
                             {
                                 if (!IsFreezing(true))
                                 {
-                                    var breakOutEvnet = new BattleEventData();
-                                    breakOutEvnet.type = BattleEventTypes.AttackTimesDown;
+                                    var freezeEvent = new BattleEventData();
+                                    freezeEvent.type = BattleEventTypes.AttackTimesDown;
                                     var skillEnd = new GameObject("freezing buff in leftBuffList").AddComponent<SkillData>();
                                     skillEnd.attackTurns = 1;
-                                    skillEnd.skillEndEvents.Add(breakOutEvnet);
-                                    GameObject tokenPrefab = null;
+                                    skillEnd.skillEndEvents.Add(freezeEvent);
+                                    GameObject fxPrefab = null;
                                     GameObject fx = null;
-                                    if (GetBuffFxPrefab("freezing", out tokenPrefab)) fx = Instantiate(tokenPrefab, fxCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(leftLocation.position)), Quaternion.identity) as GameObject;
+                                    if (GetBuffFxPrefab("freezing", out fxPrefab)) fx = Instantiate(fxPrefab, fxCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(leftLocation.position)), Quaternion.identity) as GameObject;
                                     leftBuffs.Add(new BuffC(skillEnd, null, fx));
                                 }
                             }
@@ -960,9 +959,9 @@ public class BattleManager : MonoSingleton<BattleManager> {
                             // The monster's skill weakens the hero's damage for 2 turns.
                             var dmgDownSkillEnd = new GameObject("DamageDown Buff In LeftBuffList").AddComponent<SkillData>();
                             dmgDownSkillEnd.attackTurns = 2;
-                            var downEvnet = new BattleEventData();
-                            downEvnet.type = BattleEventTypes.DamageDown;
-                            dmgDownSkillEnd.skillEndEvents.Add(downEvnet);
+                            var dmgDownEvent = new BattleEventData();
+                            dmgDownEvent.type = BattleEventTypes.DamageDown;
+                            dmgDownSkillEnd.skillEndEvents.Add(dmgDownEvent);
                             GameObject tokenPrefab1 = null;
                             GameObject token1 = null;
                             GameObject fx1 = null;
@@ -1088,12 +1087,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
     /// </summary>
     private void BuffTurnsCounter()
     {
-        var temp = inPlayerTurn ? leftBuffs : rightBuffs;
-        for (int i = 0, max = temp.Count; i < max; i++)
+        var buffs = inPlayerTurn ? leftBuffs : rightBuffs;
+        for (int i = 0, max = buffs.Count; i < max; i++)
         {
-            if (temp[i].fx != null && temp[i].fx.name.Contains("offsetDmg")) continue;
-            if (temp.FindIndex(b => b.buff == temp[i].buff) < i) continue;
-            temp[i].buff.attackTurns -= 1;
+            if (buffs[i].fx != null && buffs[i].fx.name.Contains("offsetDmg")) continue;
+            if (buffs.FindIndex(b => b.buff == buffs[i].buff) < i) continue;
+            buffs[i].buff.attackTurns -= 1;
         }
     }
 
@@ -1151,14 +1150,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         RoleAnimInRoom anim = null;
         GameObject target = null;
-        Vector3 single = Vector3.zero;
+        Vector3 targetPosition = Vector3.zero;
 
         if (inPlayerTurn)
         {
             turns++;                        
             anim = leftAnim;
             target = leftGo;
-            single = rightMoveTargetLocation.position;
+            targetPosition = rightMoveTargetLocation.position;
             ApplyDarkAffect(true);
             BuffTurnsCounter();
             if (noInputs || IsFreezing(true))
@@ -1171,7 +1170,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         {
             anim = rightAnim;
             target = rightGo;
-            single = leftMoveTargetLocation.position;
+            targetPosition = leftMoveTargetLocation.position;
             ApplyDarkAffect(false);
 
             // A freeze that has already counted down is cleared here, so frozen monsters lose
@@ -1202,12 +1201,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (inPlayerTurn)
             {
                 // Counts player skill uses in user prefs.
-                int x = MonoSingleton<UserManager>.Instance.userPrefs.GetInt("skillTimes");
-                MonoSingleton<UserManager>.Instance.userPrefs.SetInt("skillTimes", x + 1);
+                int skillTimes = MonoSingleton<UserManager>.Instance.userPrefs.GetInt("skillTimes");
+                MonoSingleton<UserManager>.Instance.userPrefs.SetInt("skillTimes", skillTimes + 1);
             }
         }
 
-        if (moveForward) TargetMoveForward(target, single);
+        if (moveForward) TargetMoveForward(target, targetPosition);
         else TargetMoveForwardEnd();
     }
 
@@ -1471,7 +1470,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         // Role 1 at level 5 or above recovers a share of its last hit after acting: 10% plus 1%
         // per skill level above 1. For example, hit 200 at level 6 gives 15%, which is 30. The
         // shown amount is the real gain after the max-health cap.
-        if (inPlayerTurn && MonoSingleton<UserManager>.Instance.profile.currentRole == 1 && !noInputs && !IsFreezing(true) && leftProfile.level >= 5)
+        if (inPlayerTurn && MonoSingleton<UserManager>.Instance.profile.currentRole == (int)RoleProfile.RoleName.Bonita && !noInputs && !IsFreezing(true) && leftProfile.level >= 5)
         {
             var maxHp = MonoSingleton<UserManager>.Instance.GetMaxHealth();
             var recover = Mathf.RoundToInt(lastDamage * (0.1f + 0.01f * (leftProfile.skillList[0].val - 1)));
@@ -1520,7 +1519,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
         
         // Flips the side only when the battle continues.
-        inTurn = inPlayerTurn ? 1 : 0;
+        inTurn = inPlayerTurn ? Def.monsterTurn : Def.playerTurn;
 
         if (inPlayerTurn)
         {
@@ -1546,7 +1545,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
     {
         // Runs once per instance, whether from the battle end or from OnDestroy.
         if (setupTutorialStepToOpenRoleMenu) return;
-        if (inTutorial) PlayerPrefs.SetInt("MtwyTutorialKey", 2);
+        if (inTutorial) PlayerPrefs.SetInt("MtwyTutorialKey", Def.OpenRoleMenu);
         setupTutorialStepToOpenRoleMenu = true;
     }
 }
