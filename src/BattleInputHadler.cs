@@ -142,9 +142,9 @@ public class BattleInputHadler : MonoBehaviour {
 		if (UserManager.Instance == null) return;
 
 		int currentRole = UserManager.Instance.profile.currentRole;
-		if (currentRole == 0){
+		if (currentRole == (int)RoleProfile.RoleName.Miller){
 			gestures = "Circle";
-		}else if (currentRole == 1){
+		}else if (currentRole == (int)RoleProfile.RoleName.Bonita){
 			gestures = "Triangle";
 		}else{
 			gestures = "Square";
@@ -315,10 +315,10 @@ public class BattleInputHadler : MonoBehaviour {
 		tempArea.AddRange(area);
 		int count = Random.Range(3, 7);
 		float uiScale = area[0].lossyScale.x;
-		// num tracks tempArea.Count - 1 as areas are removed, so the pick stays in range.
-		int num = tempArea.Count-1;
+		// lastIndex tracks tempArea.Count - 1 as areas are removed, so the pick stays in range.
+		int lastIndex = tempArea.Count-1;
 		for (int i = 0; i < count; i++) {
-			Transform _area = tempArea[Random.Range(0, num+1)];
+			Transform _area = tempArea[Random.Range(0, lastIndex+1)];
 			tempArea.Remove(_area);
 			GameObject go = NGUITools.AddChild(_area.gameObject, btnPrefab);
 			Transform t = go.transform;
@@ -327,7 +327,7 @@ public class BattleInputHadler : MonoBehaviour {
 			float tempRadius = uiScale*this.radius*.5f;
 			t.position += new Vector3(Random.Range(-tempRadius, tempRadius), Random.Range(-tempRadius, tempRadius), 0);
 			activeBtns.Add(go.GetComponent<PowerBtn>());
-			num--;
+			lastIndex--;
 		}
 	}
 
@@ -335,12 +335,12 @@ public class BattleInputHadler : MonoBehaviour {
     /// Fixed layout for the guided first round. Each value indexes area directly, so every index
     /// must be below area.Count. Repeated indices stack buttons in one area.
     /// </summary>
-    void GenerateBtns(int[] arr){
+    void GenerateBtns(int[] areaIndices){
         BattleManager.color = -1;
         powerUp = 0;
         float uiScale = area[0].lossyScale.x;
-        for (int i = 0, max = arr.Length; i < max; i++) {
-            GameObject go = NGUITools.AddChild(area[arr[i]].gameObject, btnPrefab);
+        for (int i = 0, max = areaIndices.Length; i < max; i++) {
+            GameObject go = NGUITools.AddChild(area[areaIndices[i]].gameObject, btnPrefab);
             Transform t = go.transform;
             float tempRadius = uiScale*radius*.5f;
             t.position += new Vector3(Random.Range(-tempRadius, tempRadius), Random.Range(-tempRadius, tempRadius), 0);
@@ -387,8 +387,7 @@ public class BattleInputHadler : MonoBehaviour {
 		switch (iType) {
 		case InputType.Type1:
             if(PlayerPrefs.HasKey("MtwyTutorialKey")){
-                int MtwyTutorialKey = PlayerPrefs.GetInt("MtwyTutorialKey");
-                if(MtwyTutorialKey ==  1){
+                if(PlayerPrefs.GetInt("MtwyTutorialKey") == Def.EnterBattle){
                     GenerateBtns(new int[]{2,4,6});
                     MonoExtend.YieldSeconds(this, 0.4f, delegate() {
                         tutorial1.SetActive(true);
@@ -396,13 +395,13 @@ public class BattleInputHadler : MonoBehaviour {
                     });
                 }else{
                     GenerateBtns();
-                    int btnIndex1 = PlayerPrefs.GetInt("TutorialSK1OK", 0);
-                    int btnIndex2 = PlayerPrefs.GetInt("TutorialSK2OK", 0);
-                    int btnIndex3 = PlayerPrefs.GetInt("TutorialSK3OK", 0);
+                    int tutorialSK1OK = PlayerPrefs.GetInt("TutorialSK1OK", 0);
+                    int tutorialSK2OK = PlayerPrefs.GetInt("TutorialSK2OK", 0);
+                    int tutorialSK3OK = PlayerPrefs.GetInt("TutorialSK3OK", 0);
                     int currentRole = UserManager.Instance.profile.currentRole;
                     // Role 1 skips the first skill tutorial and starts the sequence at skill 1.
-                    if(currentRole == 1){
-                        if(btnIndex2 == 0){
+                    if(currentRole == (int)RoleProfile.RoleName.Bonita){
+                        if(tutorialSK2OK == 0){
                             if(battleMenu.EnoughPower(1)){
                                 MonoExtend.YieldSeconds(this, 0.4f, delegate() {
                                     tutorial3.SetActive(true);
@@ -413,7 +412,7 @@ public class BattleInputHadler : MonoBehaviour {
                                 });
                             }
                         }else{
-                            if(btnIndex3 == 0){
+                            if(tutorialSK3OK == 0){
                                 if(battleMenu.EnoughPower(2)){
                                     MonoExtend.YieldSeconds(this, 0.4f, delegate() {
                                         tutorial5.SetActive(true);
@@ -424,7 +423,7 @@ public class BattleInputHadler : MonoBehaviour {
                             }
                         }
                     }else{
-                        if(btnIndex1 == 0){
+                        if(tutorialSK1OK == 0){
                             if(battleMenu.EnoughPower(0)){
                                 MonoExtend.YieldSeconds(this, 0.4f, delegate() {
                                     tutorial2.SetActive(true);
@@ -432,7 +431,7 @@ public class BattleInputHadler : MonoBehaviour {
                                 });
                             }
                         }else{
-                            if(btnIndex2 == 0){
+                            if(tutorialSK2OK == 0){
                                 if(battleMenu.EnoughPower(1)){
                                     MonoExtend.YieldSeconds(this, 0.4f, delegate() {
                                         tutorial3.SetActive(true);
@@ -440,7 +439,7 @@ public class BattleInputHadler : MonoBehaviour {
                                     });
                                 }
                             }else{
-                                if(btnIndex3 == 0){
+                                if(tutorialSK3OK == 0){
                                     if(battleMenu.EnoughPower(2)){
                                         MonoExtend.YieldSeconds(this, 0.4f, delegate() {
                                             tutorial5.SetActive(true);

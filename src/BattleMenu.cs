@@ -86,22 +86,21 @@ public class BattleMenu : MonoBehaviour
 	// 调整按钮状态
 	void UpdateSkillBtnIcon(int index, bool unableUse, string active, string inactive)
 	{
-		GameObject off = offsetArr[index];
-		GameObject origin = btnArr[index];
-		origin.collider.enabled = false;//若在动效的过程中,则按钮不可按
+		GameObject offset = offsetArr[index];
+		GameObject btn = btnArr[index];
+		btn.collider.enabled = false;//若在动效的过程中,则按钮不可按
 		bool isScaleToMin = true;
 		
-		// Despite its name, this value is true when the skill is locked, meaning the level is too
-		// low.
-		bool isLvEnough = unableUse;
+		// True when the skill is locked, meaning the level is too low.
+		bool isLocked = unableUse;
 		// For Bonita, the first button is always hidden, whatever her level.
 		if (index == 0 && uMgr.profile.currentRole == (int)RoleProfile.RoleName.Bonita)
 		{
-			isLvEnough = true;
+			isLocked = true;
 		}
 
 		//等级不足
-		if (isLvEnough)
+		if (isLocked)
 		{
 			btnIcon[index].alpha = 0;
 			btnTipIcon[index].alpha = 0;
@@ -132,15 +131,15 @@ public class BattleMenu : MonoBehaviour
 		// grow to full size, and the collider is enabled only after the tween ends.
 		if (isScaleToMin)
 		{
-			TweenScale.Begin(off, 0.1f, Vector3.zero);	
+			TweenScale.Begin(offset, 0.1f, Vector3.zero);	
 		}
 		else
 		{
-			TweenScale.Begin(off, 0.1f, Vector3.one)
+			TweenScale.Begin(offset, 0.1f, Vector3.one)
 				.SetOnFinished(() =>
 				{
 				// 动效执行完毕后激活按钮
-				origin.collider.enabled = true;
+				btn.collider.enabled = true;
 				}, true);
 		}
 	}
@@ -151,19 +150,19 @@ public class BattleMenu : MonoBehaviour
 	/// </summary>
 	public bool EnoughPower(int index)
 	{
-		int[] pPower = null;
+		int[] costs = null;
 		int roleID = uMgr.profile.currentRole;
 		if (roleID == (int)RoleProfile.RoleName.Miller)
 		{
-			pPower = powerNeed;
+			costs = powerNeed;
 		}
 		else if (roleID == (int)RoleProfile.RoleName.Bonita)
 		{
-			pPower = powerNeed2;
+			costs = powerNeed2;
 		}
 		else
 		{
-			pPower = powerNeed3;
+			costs = powerNeed3;
 		}
 
 		int curPower = powerBar.curPower;
@@ -177,7 +176,7 @@ public class BattleMenu : MonoBehaviour
 			{
 				if (uMgr.GetLv() >= uMgr.GetRoleInDB().firstSkill.precondition)
 				{
-					return (curPower >= pPower[index]);
+					return (curPower >= costs[index]);
 				}
 				else
 				{
@@ -189,7 +188,7 @@ public class BattleMenu : MonoBehaviour
 		{
 			if (uMgr.GetLv() >= uMgr.GetRoleInDB().secondSkill.precondition)
 			{
-				return (curPower >= pPower[index]);
+				return (curPower >= costs[index]);
 			}
 			else
 			{
@@ -200,7 +199,7 @@ public class BattleMenu : MonoBehaviour
 		{
 			if (uMgr.GetLv() >= uMgr.GetRoleInDB().thirdSkill.precondition)
 			{
-				return (curPower >= pPower[index]);
+				return (curPower >= costs[index]);
 			}
 			else
 			{

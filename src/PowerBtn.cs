@@ -98,17 +98,17 @@ public class PowerBtn : MonoBehaviour
 			fx = Instantiate(trailFx, transform.position + Vector3.back, Quaternion.identity) as GameObject;
 			MonoExtend.YieldSeconds(this, 0.15f, delegate 
 			{
-				Vector3[] movePatch = new Vector3[3];
-				movePatch[0] = fx.transform.position;
-				movePatch[2] = MonoSingleton<BattleManager>.Instance.collectLocation.position + Vector3.back;
+				Vector3[] movePath = new Vector3[3];
+				movePath[0] = fx.transform.position;
+				movePath[2] = MonoSingleton<BattleManager>.Instance.collectLocation.position + Vector3.back;
 				// Midpoint of the path, pushed sideways below by up to a third of the half
 				// distance so each trail curves differently.
-				movePatch[1] = Vector3.Lerp(movePatch[0], movePatch[2], 0.5f);
-				float distance = Vector3.Distance(movePatch[0], movePatch[1]);
+				movePath[1] = Vector3.Lerp(movePath[0], movePath[2], 0.5f);
+				float distance = Vector3.Distance(movePath[0], movePath[1]);
 				float offsetMax = distance * 0.33f;
-				movePatch[1] += new Vector3(UnityEngine.Random.Range(-offsetMax, offsetMax), 
+				movePath[1] += new Vector3(UnityEngine.Random.Range(-offsetMax, offsetMax), 
 				                       UnityEngine.Random.Range(-offsetMax, offsetMax), 0);
-				iTween.MoveTo(fx, iTween.Hash("time", 0.8f, "path", movePatch, "easeType", iTween.EaseType.easeInCubic));
+				iTween.MoveTo(fx, iTween.Hash("time", 0.8f, "path", movePath, "easeType", iTween.EaseType.easeInCubic));
 				// Waits 0.9 s, just past the 0.8 s flight, before reporting deletion.
 				MonoExtend.YieldSeconds(this, 0.9f, delegate 
 				{

@@ -69,14 +69,14 @@ public class SkillData : MonoBehaviour
 	{
 		// Example: multiple 1.5, growUp 0.02, skLv 6, dmg 100, def 20 gives round(1.6 * 100) - 20
 		// = 140. The result can go negative.
-		int t = Mathf.RoundToInt((multiple + (skLv - 1) * growUp) * dmg) - def;
+		int damage = Mathf.RoundToInt((multiple + (skLv - 1) * growUp) * dmg) - def;
 		if(attackTurns > 1)
 		{
 			// Splits the damage across turns with integer division, so 140 over 3 turns gives 46
 			// each.
-			t /= attackTurns;
+			damage /= attackTurns;
 		}
-		return t;
+		return damage;
 	}
 	
 	[ContextMenu("Clone")]

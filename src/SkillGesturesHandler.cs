@@ -75,9 +75,9 @@ public class SkillGesturesHandler : MonoBehaviour
 		trailCam = GetComponentInChildren<Camera>();
 	}
 	
-	Vector3 ScreenToWorld(Vector2 v2)
+	Vector3 ScreenToWorld(Vector2 screenPos)
 	{
-		return trailCam.ScreenToWorldPoint(v2) + new Vector3(0, 0, zOffset);
+		return trailCam.ScreenToWorldPoint(screenPos) + new Vector3(0, 0, zOffset);
 	}
 	
 	void OnCustomGesture(PointCloudGesture g)

@@ -89,12 +89,11 @@ public class SkillSwipeHandler : MonoBehaviour
 		// particle.
 		Vector3 wPointPrev = trailCam.ScreenToWorldPoint(e.Finger.PreviousPosition);
 
-		Vector3 p = wPoint + Vector3.forward * zOffset;
-		ParticleSystem go = Instantiate(fxPrefab, p, Quaternion.identity) as ParticleSystem;
+		ParticleSystem fx = Instantiate(fxPrefab, wPoint + Vector3.forward * zOffset, Quaternion.identity) as ParticleSystem;
 		// Rotation of the vector from the current point back to the previous one, converted to
 		// radians and negated to match the particle's startRotation.
-		go.startRotation = - Mathf.Deg2Rad * Quaternion.FromToRotation(Vector3.right, (wPointPrev - wPoint).normalized).eulerAngles.z;
-		Destroy(go.gameObject, 1);
+		fx.startRotation = - Mathf.Deg2Rad * Quaternion.FromToRotation(Vector3.right, (wPointPrev - wPoint).normalized).eulerAngles.z;
+		Destroy(fx.gameObject, 1);
 		
 		lab.text = swipeTimes.ToString();
 		// Skips a new punch while an iTween is still on the fruit, so shakes don't pile up.
@@ -112,9 +111,9 @@ public class SkillSwipeHandler : MonoBehaviour
 		trailCam = GetComponentInChildren<Camera>();
 	}
 
-	Vector3 ScreenToWorld(Vector2 v2)
+	Vector3 ScreenToWorld(Vector2 screenPos)
 	{
-		return trailCam.ScreenToWorldPoint(v2) + new Vector3(0, 0, zOffset);
+		return trailCam.ScreenToWorldPoint(screenPos) + new Vector3(0, 0, zOffset);
 	}
 	
 	void OnFingerDown(FingerDownEvent e)
