@@ -56,7 +56,7 @@ public class DialogBox : MonoSingleton<DialogBox> {
 		textToDisplay = part.GetWords();
 		
 		tweening = true;
-		StartCoroutine(TweenText2());
+		StartCoroutine(TypeText());
 	}
 	
 	void OnSkip(GameObject go) {
@@ -89,7 +89,7 @@ public class DialogBox : MonoSingleton<DialogBox> {
 	/// Adds one character every interval seconds until nothing remains, then clears the typing
 	/// flag.
 	/// </summary>
-	IEnumerator TweenText2() {
+	IEnumerator TypeText() {
 		while ( true ) {
 			yield return new WaitForSeconds(interval);
 			if ( textToDisplay.Length > 0 ) {

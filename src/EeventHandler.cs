@@ -34,7 +34,7 @@ public class EeventHandler : MonoBehaviour
 	public static void SetAsWay(int x, int y)
 	{
 		NodeData nd = MapData.current.nodeDatas[x, y];
-		nd.typeId = 0;
+		nd.typeId = Def.Way;
 		nd.hashId = 0;
 		if (nd.spriteDataList.Count > 1)
 		{

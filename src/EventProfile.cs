@@ -31,7 +31,7 @@ public class EventProfile : Profile
 	public void SwitchTarget(Callback<GameObject> onSwitched = null)
 	{
 		NodeData target = MapData.current.nodeDatas[targetX, targetY];
-		target.typeId = 0;
+		target.typeId = Def.Way;
 		target.hashId = 0;
 		if (switchTargetType == SwitchTargetType.Building)
 		{

@@ -34,7 +34,7 @@ public class ItemProfile : Profile
 			userMgr.itemMgr.UpdateItemNumber(hashId, 1);
 		}
 		GlobalManager.mapMgr.DestroyItemGo(stayIn);
-		stayIn.typeId = 0;
+		stayIn.typeId = Def.Way;
 		stayIn.hashId = 0;
 
 		BaseMenu baseMenu = FindObjectOfType<BaseMenu>();

@@ -41,10 +41,10 @@ public class MapManager : MonoBehaviour
 	public string path { get; private set; }
 	public UIWidget[,] widgets { get; private set; }
 	public string file { get; private set; }
-	public int xCount = 11;//表格这两个参数与MapDataInfo中预先做好的对应
-	public int yCount = 8;
-	public int size = 93;
-	public int monsterScaleInMap = 55;
+	public int xCount = Def.xCount;//表格这两个参数与MapDataInfo中预先做好的对应
+	public int yCount = Def.yCount;
+	public int size = Def.defaultSize;
+	public int monsterScaleInMap = Def.scaleInMap;
 	public ProfileManager doorMgr;
 	public ProfileManager npcMgr;
 	public GameObject dialogRoot;
@@ -55,7 +55,7 @@ public class MapManager : MonoBehaviour
 
 	private RolePrefabs bossPrefabInMap = null;
 	private RolePrefabs monsterPrefabInMap = null;
-	private float monsterYOffset = -25;
+	private float monsterYOffset = Def.offsetYInMap;
 
 	#endregion
 
@@ -180,11 +180,11 @@ public class MapManager : MonoBehaviour
 		MapPart mp = MonoSingleton<GlobalManager>.Instance.GetMapPart ();
 		if (GameEnd.storyMode && PlayerPrefs.HasKey ("MtwyTutorialKey"))
 		{
-			int key = PlayerPrefs.GetInt ("MtwyTutorialKey");
-			switch (key)
+			int tutorialState = PlayerPrefs.GetInt ("MtwyTutorialKey");
+			switch (tutorialState)
 			{
-			case 0:
-			case 1:
+			case Def.EnterStage:
+			case Def.EnterBattle:
 				if (MonoSingleton<UIStageDesc>.Instance != null)
 				{
 					GameObject.Destroy (MonoSingleton<UIStageDesc>.Instance.gameObject);
@@ -259,8 +259,8 @@ public class MapManager : MonoBehaviour
 		}
 		MapData.current = mapDatas [mapDataInfo.front];
 		//进入StoryMode的地图，尺寸93不适合，设置为60比较合适
-		this.sizeScale = 1.0f * this.size / 93;
-		this.monsterYOffset = sizeScale * (-25);
+		this.sizeScale = 1.0f * this.size / Def.defaultSize;
+		this.monsterYOffset = sizeScale * Def.offsetYInMap;
 		GameObject sampleTile;
 		//主角人所能触到的摄像机及其所属NGUI的root
 		AStarManager.Instance.rayCamera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
@@ -356,16 +356,16 @@ public class MapManager : MonoBehaviour
 		MonoSingleton<GlobalManager>.Instance.guiFader.content = string.Empty;
 		if (GameEnd.storyMode && PlayerPrefs.HasKey ("MtwyTutorialKey"))
 		{
-			int key2 = PlayerPrefs.GetInt ("MtwyTutorialKey");
-			switch (key2)
+			int tutorialState = PlayerPrefs.GetInt ("MtwyTutorialKey");
+			switch (tutorialState)
 			{
-			case 0:
-				PlayerPrefs.SetInt ("MtwyTutorialKey", 1);
+			case Def.EnterStage:
+				PlayerPrefs.SetInt ("MtwyTutorialKey", Def.EnterBattle);
 				MonoSingleton<GameController>.Instance.EnterTutorial ();
 				MonoSingleton<GlobalManager>.Instance.guiFader.Fade (false, 0.3f);
 				
 				break;
-			case 1:
+			case Def.EnterBattle:
 				MonoSingleton<GameController>.Instance.EnterTutorial ();
 				MonoSingleton<GlobalManager>.Instance.guiFader.Fade (false, 0.3f);
 				break;
@@ -407,12 +407,12 @@ public class MapManager : MonoBehaviour
 		List<NodeData> ret = new List<NodeData> ();
 		// This scans the whole current floor grid and returns every node of the given type in
 		// x-major order.
-		int i = MapData.current.nodeDatas.GetLength (0);
-		int j = MapData.current.nodeDatas.GetLength (1);
+		int xMax = MapData.current.nodeDatas.GetLength (0);
+		int yMax = MapData.current.nodeDatas.GetLength (1);
 		NodeData nd = default(NodeData);
-		for (int x = 0; x < i; ++x)
+		for (int x = 0; x < xMax; ++x)
 		{
-			for (int y = 0; y < j; ++y)
+			for (int y = 0; y < yMax; ++y)
 			{
 				nd = MapData.current.nodeDatas [x, y];
 				if (nd.typeId == typeId)
@@ -451,9 +451,9 @@ public class MapManager : MonoBehaviour
 	{
 		if (items.ContainsKey (stayIn))
 		{
-			GameObject parent = items [stayIn];
+			GameObject itemGo = items [stayIn];
 			items.Remove (stayIn);
-			GameObject.Destroy (parent);
+			GameObject.Destroy (itemGo);
 		}
 	}
 
@@ -499,51 +499,51 @@ public class MapManager : MonoBehaviour
 	public NodeData GetBornNode()
 	{
 		List<int> indexes = new List<int> ();
-		Dictionary<int, NodeData> right = new Dictionary<int, NodeData> ();
+		Dictionary<int, NodeData> entrances = new Dictionary<int, NodeData> ();
 		NodeData trap = null;
 		for (int x = 0; x < this.xCount; ++x)
 		{
 			for (int y = 0; y < this.yCount; ++y)
 			{
 				trap = MapData.current.nodeDatas [x, y];
-				if (trap.typeId == 5)
+				if (trap.typeId == Def.Entrance)
 				{
 					int index = mapDataInfo.mapDataList.IndexOf (GetToMapByEntrance (trap));
 					indexes.Add (index);
-					right.Add (index, trap);
+					entrances.Add (index, trap);
 				}
 			}
 		}
 		// The born point sits next to the type-5 entrance whose target floor comes first in
 		// mapDataList. Two entrances leading to the same floor, or an entrance with an unknown
 		// target (both give index -1), make Add throw. No entrances at all makes Min throw.
-		trap = right[Mathf.Min(indexes.ToArray())];
+		trap = entrances[Mathf.Min(indexes.ToArray())];
 
-		NodeData[] local = new NodeData[4];
+		NodeData[] neighbours = new NodeData[4];
 
 		// Neighbours are tried in the order up (y+1), down, left, right. The first one with typeId
 		// 0 wins, and null is returned if none qualifies.
 		if (trap.y + 1 < this.yCount)
 		{
-			local [0] = MapData.current.nodeDatas [trap.x, trap.y + 1];
+			neighbours [0] = MapData.current.nodeDatas [trap.x, trap.y + 1];
 		}
 		if (trap.y - 1 >= 0)
 		{
-			local [1] = MapData.current.nodeDatas [trap.x, trap.y - 1];
+			neighbours [1] = MapData.current.nodeDatas [trap.x, trap.y - 1];
 		}
 		if (trap.x - 1 >= 0)
 		{
-			local [2] = MapData.current.nodeDatas [trap.x - 1, trap.y];
+			neighbours [2] = MapData.current.nodeDatas [trap.x - 1, trap.y];
 		}
 		if (trap.x + 1 < this.xCount)
 		{
-			local [3] = MapData.current.nodeDatas [trap.x + 1, trap.y];
+			neighbours [3] = MapData.current.nodeDatas [trap.x + 1, trap.y];
 		}
 		for (int i = 0; i < 4; ++i)
 		{
-			if (local[i] != null && local[i].typeId == 0)
+			if (neighbours[i] != null && neighbours[i].typeId == Def.Way)
 			{
-				return local [i];
+				return neighbours [i];
 			}
 		}
 		return null;
@@ -551,7 +551,7 @@ public class MapManager : MonoBehaviour
 
 	public MapData GetToMapByEntrance(NodeData nd)
 	{
-		if (nd.typeId != 5)
+		if (nd.typeId != Def.Entrance)
 		{
 			UnityEngine.Debug.LogWarning ("233");
 		}
@@ -612,7 +612,7 @@ public class MapManager : MonoBehaviour
 		NodeData node = null;
 		UIWidget widget = null;
 		NodeSpriteData spData = null;
-		UISprite up = null;
+		UISprite sprite = null;
 		List<NodeSpriteData> aimDataList = null;
 		if (pnlMapAboveRole != null)
 		{
@@ -663,7 +663,7 @@ public class MapManager : MonoBehaviour
 					}
 					else
 					{
-						up = NGUITools2.AddSprite (widget.gameObject,
+						sprite = NGUITools2.AddSprite (widget.gameObject,
 							GlobalManager.loadToPlay.mapAtlas,
 							spData.spName,
 							UIBasicSprite.Type.Sliced,
@@ -672,28 +672,28 @@ public class MapManager : MonoBehaviour
 							0);
 						if (spData.flip == 1)
 						{
-							up.flip = UIBasicSprite.Flip.Horizontally;
+							sprite.flip = UIBasicSprite.Flip.Horizontally;
 						}
 						else if (spData.flip == 2)
 						{
-							up.flip = UIBasicSprite.Flip.Vertically;
+							sprite.flip = UIBasicSprite.Flip.Vertically;
 						}
 						else if (spData.flip == 3)
 						{
-							up.flip = UIBasicSprite.Flip.Both;
+							sprite.flip = UIBasicSprite.Flip.Both;
 						}
 						else
 						{
-							up.flip = UIBasicSprite.Flip.Nothing;
+							sprite.flip = UIBasicSprite.Flip.Nothing;
 						}
 						//在UIWidget父节点下，让child的UIBasicSprite相对于parent设置轴心，传入的Pivot类型必须为9个轴心
-						NGUITools2.Constrain (up, UIWidget.Pivot.Bottom, widget);
-						NGUITools2.AddPixels (up, 1);
+						NGUITools2.Constrain (sprite, UIWidget.Pivot.Bottom, widget);
+						NGUITools2.AddPixels (sprite, 1);
 						// Sprites with spDepth of 100 or more are moved under pnlMapAboveRole so
 						// they draw over the player. If that panel is null, this line throws.
 						if (spData.spDepth >= 100)
 						{
-							up.transform.parent = pnlMapAboveRole.transform;
+							sprite.transform.parent = pnlMapAboveRole.transform;
 						}
 					}
 				}
@@ -719,24 +719,24 @@ public class MapManager : MonoBehaviour
 		{
 			switch (nd.typeId)
 			{
-			case 5:
+			case Def.Entrance:
 				n.penalty = 100;
 				break;
-			case 4:
+			case Def.Monster:
 				n.penalty = 200;
 				// StoryMode gives type 7 nodes a penalty only when hashId is 1. Other unlisted
 				// types keep whatever penalty they already have.
 				break;
-			case 7:
+			case Def.Events:
 				if (nd.hashId == 1)
 				{
 					n.penalty = 200;
 				}
 				break;
-			case 6:
+			case Def.Npc:
 				n.penalty = 100;
 				break;
-			case 2:
+			case Def.Door:
 				n.penalty = 100;
 				break;
 			}
@@ -745,16 +745,16 @@ public class MapManager : MonoBehaviour
 		{
 			switch (nd.typeId)
 			{
-			case 5:
+			case Def.Entrance:
 				n.penalty = 150;
 				break;
-			case 4:
+			case Def.Monster:
 				n.penalty = 100;
 				break;
-			case 6:
+			case Def.Npc:
 				n.penalty = 100;
 				break;
-			case 2:
+			case Def.Door:
 				n.penalty = 150;
 				break;
 			}
@@ -780,7 +780,7 @@ public class MapManager : MonoBehaviour
 			Profile pro = null;
 			switch (nd.typeId)
 			{
-			case 2:
+			case Def.Door:
 				//把该节点的hashID传给GLOCAL的doorMgrs,判断里面有没有该INT（Key）如果有，填充数据。
 
 				if (MonoSingleton<GlobalManager>.Instance.doorMgr.GetProfile (nd.hashId, out pro))
@@ -789,14 +789,14 @@ public class MapManager : MonoBehaviour
 				}
 				nodeGo = doors;
 				break;
-			case 3:
+			case Def.Item:
 				if (MonoSingleton<GlobalManager>.Instance.itemMgr.GetProfile (nd.hashId, out pro))
 				{
 					go = pro.prefab;
 				}
 				nodeGo = items;
 				break;
-			case 6:
+			case Def.Npc:
 				if (MonoSingleton<GlobalManager>.Instance.npcMgr.GetProfile (nd.hashId, out pro))
 				{
 					NPCProfile npc = pro as NPCProfile;
@@ -821,7 +821,7 @@ public class MapManager : MonoBehaviour
 				}
 				nodeGo = npcs;
 				break;
-			case 4:
+			case Def.Monster:
 				if (MonoSingleton<GlobalManager>.Instance.monsterMgr.GetProfile (nd.hashId, out pro))
 				{
 					MonsterProfile mp = pro as MonsterProfile;
@@ -878,7 +878,7 @@ public class MapManager : MonoBehaviour
 				}
 				nodeGo = activeMonsterGo;
 				break;
-			case 9:
+			case Def.DengZhu:
 				if (MonoSingleton<GlobalManager>.Instance.dengzhuMgr.GetProfile (nd.hashId, out pro))
 				{
 					go = pro.prefab;
@@ -894,15 +894,15 @@ public class MapManager : MonoBehaviour
 			{
 				GameObject assetGo = NGUITools.AddChild (widget.gameObject, go);
 				assetGo.name = go.name;
-				if (nd.typeId == 4)
+				if (nd.typeId == Def.Monster)
 				{
 					MonsterProfile mp = null;
 					if (MonoSingleton<GlobalManager>.Instance.monsterMgr.GetProfile<MonsterProfile> (nd.hashId, out mp))
 					{
 						EventDelegate.Callback localFunc = delegate
 						{
-							assetGo.transform.localScale = new Vector3((float)this.monsterScaleInMap, (float)this.monsterScaleInMap, 1);
-							assetGo.transform.localPosition = new Vector3(0, this.monsterYOffset, -5);
+							assetGo.transform.localScale = new Vector3(this.monsterScaleInMap, this.monsterScaleInMap, 1);
+							assetGo.transform.localPosition = new Vector3(0, this.monsterYOffset, Def.offsetZInMap);
 							if (xiaoguai != null)
 							{
 								string skinName = xiaoguai.GetSkin (mp.monsterKey);
@@ -937,10 +937,10 @@ public class MapManager : MonoBehaviour
 					// placement carries over into pnlMonster.
 					assetGo.transform.parent = pnlMonster.transform;
 				}
-				else if (nd.typeId == 9)
+				else if (nd.typeId == Def.DengZhu)
 				{
-					assetGo.transform.localScale = new Vector3((float)this.monsterScaleInMap, (float)this.monsterScaleInMap, 1);
-					assetGo.transform.localPosition = new Vector3(0, this.monsterYOffset, -5);
+					assetGo.transform.localScale = new Vector3(this.monsterScaleInMap, this.monsterScaleInMap, 1);
+					assetGo.transform.localPosition = new Vector3(0, this.monsterYOffset, Def.offsetZInMap);
 					assetGo.transform.parent = pnlDengzhu.transform;
 				}
 				else
@@ -963,13 +963,13 @@ public class MapManager : MonoBehaviour
 
 		// The return value becomes the node's walkability. Only typeId 1 is blocked here, and
 		// typeId 9 is blocked separately by setting walkable false directly on the A* node.
-		return nd.typeId != 1;
+		return nd.typeId != Def.Building;
 	}
 
 	public static bool BornPoint(MapData toMd, NodeData stayIn, int lastDir, out NodeData bronNd)
 	{
 		bronNd = null;
-		NodeData local = null;
+		NodeData neighbour = null;
 		// The target tile comes from stayIn.toX and toY. Its stored x and y must already be filled
 		// in, which SwitchToMap does only for floors it has built.
 		NodeData trap = toMd.nodeDatas [stayIn.toX, stayIn.toY];
@@ -1062,10 +1062,10 @@ public class MapManager : MonoBehaviour
 
 		for (int i = 0; i < 4; ++i)
 		{
-			local = nds [i] ;
-			if (local != null && local.typeId == 0)
+			neighbour = nds [i] ;
+			if (neighbour != null && neighbour.typeId == Def.Way)
 			{
-				bronNd = local;
+				bronNd = neighbour;
 				break;
 			}
 		}

@@ -35,9 +35,9 @@ public class MoveController : MonoBehaviour {
 				RaycastHit hitInfo;
 				var ray = new Ray(moveTarget.position + new Vector3(0f, 0f, 100f), Vector3.back);
 				if(Physics.Raycast(ray, out hitInfo, Mathf.Infinity, (int)MonoSingleton<AStar.AStarManager>.Instance.rayLayer)){ // Raycast in float.Inf
-					var obj = hitInfo.collider.gameObject;
-					if(GlobalManager.mapMgr.nodeDatas.ContainsKey(obj)){
-						var node = GlobalManager.mapMgr.nodeDatas[obj];
+					var hitGo = hitInfo.collider.gameObject;
+					if(GlobalManager.mapMgr.nodeDatas.ContainsKey(hitGo)){
+						var node = GlobalManager.mapMgr.nodeDatas[hitGo];
 						return MonoSingleton<AStarManager>.Instance.map.Get(node.x, node.y);
 					}
 				}
@@ -118,7 +118,7 @@ public class MoveController : MonoBehaviour {
 		this.uiRoot = uiRoot;
 		this.moving = false;
 		// Starts facing Def.Down (1).
-		this.lastDirection = 1;
+		this.lastDirection = Def.Down;
 		this.cachePath = new List<Node>();
 		this.to = null;
 	}
@@ -178,20 +178,20 @@ public class MoveController : MonoBehaviour {
 		to = cachePath[0];
 		cachePath.RemoveAt(0);
 
-		bool checkoutError = false;
+		bool limitCheckFailed = false;
 		if(checkLimits != null){
 			// A failed check stops the move before checkFailed runs; checkFailed is called without
 			// a null check whenever checkLimits is set.
 			if(!checkLimits(from, to)){
 				StopMove();
-				checkoutError = true;
+				limitCheckFailed = true;
 				checkFailed(from, to);
 			}else if(toNextBegin != null)
 				toNextBegin(from, to);
 		}else if(toNextBegin != null)
 			toNextBegin(from, to);
 
-		if (!checkoutError) {
+		if (!limitCheckFailed) {
 			int direction = GetDirection (from, to);
 			// When from and to are the same node, the facing comes from the target's world
 			// position against the node widget instead.
@@ -210,7 +210,7 @@ public class MoveController : MonoBehaviour {
 				lastDirection = direction;
 			}
 
-			Vector3 posTo1 = GlobalManager.mapMgr.widgets [to.x, to.y].transform.position;
+			Vector3 targetPos = GlobalManager.mapMgr.widgets [to.x, to.y].transform.position;
 			float widgetCellDistance = 0f;
 			Vector3 pos0 = Vector3.zero;
 			Vector3 pos1 = Vector3.zero;
@@ -232,10 +232,10 @@ public class MoveController : MonoBehaviour {
 					break;
 			}
 			widgetCellDistance = Vector3.Distance (pos0, pos1);
-			float time = Vector3.Distance (moveTarget.position, posTo1) / widgetCellDistance * moveTime;
+			float time = Vector3.Distance (moveTarget.position, targetPos) / widgetCellDistance * moveTime;
 			// The tween works in local space, so the world target is converted relative to the
 			// target's own transform.
-			posTo1 = moveTarget.localPosition + moveTarget.InverseTransformPoint (posTo1);
+			targetPos = moveTarget.localPosition + moveTarget.InverseTransformPoint (targetPos);
 			var callback = new EventDelegate.Callback (delegate() {
 				// The last step clears to and moving before moveEnd, so listeners see the move
 				// finished.
@@ -262,7 +262,7 @@ public class MoveController : MonoBehaviour {
 			if (from == to && direction < 0)
 				callback ();
 			else {
-				tween = TweenPosition.Begin (moveTarget.gameObject, time, posTo1);
+				tween = TweenPosition.Begin (moveTarget.gameObject, time, targetPos);
 				// The finish handler is set with oneShot true, so it fires once per tween.
 				tween.SetOnFinished (delegate() {
 					callback ();

@@ -68,8 +68,7 @@ public static class NGUITools2
 		string name = pivot.ToString ();
 		float dx = name.Contains ("Left") ? -1f : name.Contains ("Right") ? 1f : 0f;
 		float dy = name.Contains ("Bottom") ? -1f : name.Contains ("Top") ? 1f : 0f;
-		Vector3 pos = w.transform.localPosition;
-		w.transform.localPosition = new Vector3 (dx * (target.width - w.width) / 2f, dy * (target.height - w.height) / 2f, pos.z);
+		w.transform.localPosition = new Vector3 (dx * (target.width - w.width) / 2f, dy * (target.height - w.height) / 2f, w.transform.localPosition.z);
 	}
 
 	/// <summary>

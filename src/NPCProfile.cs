@@ -48,7 +48,7 @@ public class NPCProfile : Profile
 		{
 			MonoSingleton<UserManager>.Instance.userPrefs.SetInt(missionParam, needMissionParam);
 		}
-		nd.typeId = 0;
+		nd.typeId = Def.Way;
 		nd.hashId = 0;
 		GlobalManager.mapMgr.SwitchToMap(MapData.current);
 	}

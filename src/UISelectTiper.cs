@@ -11,8 +11,8 @@ public class UISelectTiper : MonoSingleton<UISelectTiper> {
 	public GameObject unmoveableTip;
 	public GameObject tipRoot;
 
-	List<GameObject> list0 = new List<GameObject>();
-	List<GameObject> list1 = new List<GameObject>();
+	List<GameObject> moveablePool = new List<GameObject>();
+	List<GameObject> unmoveablePool = new List<GameObject>();
 
 	public void Select(Vector3 worldPos, bool moveable) {
 		GameObject pfb = null;
@@ -20,10 +20,10 @@ public class UISelectTiper : MonoSingleton<UISelectTiper> {
 		List<GameObject> list = null;
 
 		if(moveable) {
-			list = list0;
+			list = moveablePool;
 			pfb = moveableTip;
 		} else {
-			list = list1;
+			list = unmoveablePool;
 			pfb = unmoveableTip;
 		}
 
