@@ -215,7 +215,7 @@ public class EquipExtract : UIMenu {
 		}
 
 		// generate next equipemnt..
-		List<Equipment> lis = new List<Equipment>();
+		List<Equipment> candidates = new List<Equipment>();
 		List<Equipment> all = UserManager.Instance.equipMgr.equipmentsInDB;
 		Equipment ep = null;
 		for (int i = 0, n = all.Count; i < n; i++) {
@@ -223,13 +223,13 @@ public class EquipExtract : UIMenu {
 			if ( ep.rateType == rateType ) {
 				// Only None and Magic combination equipment of the selected rate can be drawn.
 				if ( (ep.combination == EquipCombinationTypes.None) || (ep.combination == EquipCombinationTypes.Magic)) {
-					lis.Add(ep);
+					candidates.Add(ep);
 				}
 			}
 		}
 		// If nothing matches, nothing is charged and the tip stays open.
-		if ( lis.Count > 0 ) {
-			extracted = lis[Random.Range(0, lis.Count)];
+		if ( candidates.Count > 0 ) {
+			extracted = candidates[Random.Range(0, candidates.Count)];
 			StringPairInt si = new StringPairInt();
 			si.key = extracted.hashKey;
 			si.val = 1;

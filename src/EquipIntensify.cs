@@ -94,18 +94,18 @@ public class EquipIntensify : UIMenu
 
 					// Base stat for the slot type: health for head, damage for weapon, defence for
 					// cuirass. Unknown types keep 0.
-					int k = 0;
+					int baseStat = 0;
 					if (equip.equipmentType == EquipmentType.Head)
 					{
-						k = equip.health;
+						baseStat = equip.health;
 					}
 					else if (equip.equipmentType == EquipmentType.Weapon)
 					{
-						k = equip.damage;
+						baseStat = equip.damage;
 					}
 					else if (equip.equipmentType == EquipmentType.Cuirass)
 					{
-						k = equip.defence;
+						baseStat = equip.defence;
 					}
 
 					string s = string.Empty;
@@ -122,12 +122,12 @@ public class EquipIntensify : UIMenu
 						s = Localization.Get("k593");
 					}
 
-					labCurrent.text = s + Equipment.CalculateHealth(spi.val, k).ToString();
+					labCurrent.text = s + Equipment.CalculateHealth(spi.val, baseStat).ToString();
 
 					// At level 10 no next level exists, so the next label stays "-".
-					if (spi.val < 10)
+					if (spi.val < Def.MaxEquipmentLevel)
 					{
-						labNext.text = s + Equipment.CalculateHealth(spi.val + 1, k).ToString();
+						labNext.text = s + Equipment.CalculateHealth(spi.val + 1, baseStat).ToString();
 					}
 				}
 				else
@@ -148,18 +148,18 @@ public class EquipIntensify : UIMenu
 						+ Localization.Get("k615") + spi.val.ToString() + "\n"
 						+ Localization.Get("k590") + equip.rateTypeText;
 
-					int k = 0;
+					int baseStat = 0;
 					if (equip.equipmentType == EquipmentType.Head)
 					{
-						k = equip.health;
+						baseStat = equip.health;
 					}
 					else if (equip.equipmentType == EquipmentType.Weapon)
 					{
-						k = equip.damage;
+						baseStat = equip.damage;
 					}
 					else if (equip.equipmentType == EquipmentType.Cuirass)
 					{
-						k = equip.defence;
+						baseStat = equip.defence;
 					}
 
 					string s = string.Empty;
@@ -176,11 +176,11 @@ public class EquipIntensify : UIMenu
 						s = Localization.Get("k593");
 					}
 
-					labCurrent.text = s + Equipment.CalculateHealth(spi.val, k).ToString();
+					labCurrent.text = s + Equipment.CalculateHealth(spi.val, baseStat).ToString();
 
-					if (spi.val < 10)
+					if (spi.val < Def.MaxEquipmentLevel)
 					{
-						labNext.text = s + Equipment.CalculateHealth(spi.val + 1, k).ToString();
+						labNext.text = s + Equipment.CalculateHealth(spi.val + 1, baseStat).ToString();
 					}
 				}
 				else
@@ -284,7 +284,7 @@ public class EquipIntensify : UIMenu
 		}
 
 		// Checked before any cost is worked out, so a maxed item never reaches the payment prompt.
-		if (originSpi.val >= 10)
+		if (originSpi.val >= Def.MaxEquipmentLevel)
 		{
 			TooHightLevelTip();
 			return;
@@ -302,7 +302,7 @@ public class EquipIntensify : UIMenu
 		{
 			// Gold cost uses the target level. Diamond cost is computed apart below from the
 			// current level.
-			int payGlod = Equipment.CalculatePay(originSpi.val + 1, equip.buy);
+			int cost = Equipment.CalculatePay(originSpi.val + 1, equip.buy);
 			lvUpInfo = Localization.Get(equip.nameKey) + " +" + (originSpi.val + 1).ToString() + "\n";
 
 			switch (equip.equipmentType)
@@ -325,10 +325,10 @@ public class EquipIntensify : UIMenu
 			if (chooseDiamond)
 			{
 				// 2.1. Diamond计算
-				payGlod = Equipment.CalculatePay2(originSpi.val);
+				cost = Equipment.CalculatePay2(originSpi.val);
 				// Short on diamonds: offer to leave this menu and jump to the diamond shop in
 				// whichever parent menu is loaded.
-				if (MonoSingleton<UserManager>.Instance.profile.diamond < payGlod)
+				if (MonoSingleton<UserManager>.Instance.profile.diamond < cost)
 				{
 					UIEventListener.VoidDelegate msgBtnC = delegate(GameObject btnC) {
 						MonoSingleton<UITipInWindow>.Instance.Open(false, string.Empty);
@@ -367,7 +367,7 @@ public class EquipIntensify : UIMenu
 			else
 			{
 				// 2.2. Glod计算
-				if (MonoSingleton<UserManager>.Instance.profile.glod < payGlod)
+				if (MonoSingleton<UserManager>.Instance.profile.glod < cost)
 				{
 					UIEventListener.VoidDelegate msgBtnC = delegate(GameObject btnC) {
 						MonoSingleton<UITipInWindow>.Instance.Open(false, string.Empty);
@@ -407,9 +407,9 @@ public class EquipIntensify : UIMenu
 			// Menu input stays paused until the tip closes through ClickCancel or the result tip.
 			OnPause();
 
-			string str = chooseDiamond ? Localization.Get("k584") : Localization.Get("k580");
+			string currency = chooseDiamond ? Localization.Get("k584") : Localization.Get("k580");
 
-			genericTip.SetType(Localization.Get("k596"), str + "\n-" + payGlod.ToString(), GenericTip.TipType.CancelOrAccept);
+			genericTip.SetType(Localization.Get("k596"), currency + "\n-" + cost.ToString(), GenericTip.TipType.CancelOrAccept);
 			genericTip.Open(true);
 			
 			// Callbacks are set after Open; this works because they are only read on a button
@@ -502,13 +502,13 @@ public class EquipIntensify : UIMenu
 					GenericTip.TipType tipType = didUpgrade ? GenericTip.TipType.Accept : GenericTip.TipType.Cancel;
 					genericTip.onAccept = ClickCancel;
 					genericTip.onCancel = ClickCancel;
-					var str = Localization.Get("k600");
+					var resultText = Localization.Get("k600");
 					if (didUpgrade)
 					{
-						str = lvUpInfo;
+						resultText = lvUpInfo;
 						lvUpInfo = string.Empty;
 					}
-					genericTip.SetType(Localization.Get("k596"), str, tipType);
+					genericTip.SetType(Localization.Get("k596"), resultText, tipType);
 					genericTip.Open(true);
 				});
 				// The effect object is removed straight away, before the delayed result code runs.

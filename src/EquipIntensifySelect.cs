@@ -31,8 +31,8 @@ public class EquipIntensifySelect : UIMenu
 		// Starts with 12 slots, which is also the smallest grid kept when fewer items exist.
 		for (int i = 0; i < 3 * 4; i++)
 		{
-			UIEquipment go = NGUITools.AddChild(uiTable.gameObject, uiPrefab.gameObject).GetComponent<UIEquipment>();
-			uiEquipments.Add(go);
+			UIEquipment uiEquip = NGUITools.AddChild(uiTable.gameObject, uiPrefab.gameObject).GetComponent<UIEquipment>();
+			uiEquipments.Add(uiEquip);
 		}
 
 		UIEventListener.Get(btnAccept).onClick = delegate(GameObject go) {
@@ -67,7 +67,7 @@ public class EquipIntensifySelect : UIMenu
 		for (int i = 0; i < 3; i++)
 		{
 			spi = um.profile.roleList[i].head;
-			if (!StringPairInt.IsNullOrEmpty(spi) && spi.val < 10)
+			if (!StringPairInt.IsNullOrEmpty(spi) && spi.val < Def.MaxEquipmentLevel)
 			{
 				eib = new EquipInBag();
 				eib.isEquiped = true;
@@ -78,7 +78,7 @@ public class EquipIntensifySelect : UIMenu
 			}
 
 			spi = um.profile.roleList[i].weapon;
-			if (!StringPairInt.IsNullOrEmpty(spi) && spi.val < 10)
+			if (!StringPairInt.IsNullOrEmpty(spi) && spi.val < Def.MaxEquipmentLevel)
 			{
 				eib = new EquipInBag();
 				eib.isEquiped = true;
@@ -89,7 +89,7 @@ public class EquipIntensifySelect : UIMenu
 			}
 
 			spi = um.profile.roleList[i].cuirass;
-			if (!StringPairInt.IsNullOrEmpty(spi) && spi.val < 10)
+			if (!StringPairInt.IsNullOrEmpty(spi) && spi.val < Def.MaxEquipmentLevel)
 			{
 				eib = new EquipInBag();
 				eib.isEquiped = true;
@@ -104,7 +104,7 @@ public class EquipIntensifySelect : UIMenu
 		List<StringPairInt> equipmentsInBag = um.profile.equipmentsInBag;
 		for (int n = 0, m = equipmentsInBag.Count; n < m; n++)
 		{
-			if (!StringPairInt.IsNullOrEmpty(equipmentsInBag[n]) && equipmentsInBag[n].val < 10)
+			if (!StringPairInt.IsNullOrEmpty(equipmentsInBag[n]) && equipmentsInBag[n].val < Def.MaxEquipmentLevel)
 			{
 				eib = new EquipInBag();
 				eib.isEquiped = false;

@@ -14,18 +14,18 @@ public class ItemManager : MonoBehaviour
     /// </summary>
     public void ResetItemNumber(int hashId)
     {
-        int num = this.GetItemNumber(hashId);
-        if (num > 0)
+        int number = this.GetItemNumber(hashId);
+        if (number > 0)
         {
-            this.UpdateItemNumber(hashId, -num);
+            this.UpdateItemNumber(hashId, -number);
         }
     }
 
     public void ResetDoorKeyNumber()
     {
-        this.ResetItemNumber(3);
-        this.ResetItemNumber(1);
-        this.ResetItemNumber(2);
+        this.ResetItemNumber(Def.HongYaoShi);
+        this.ResetItemNumber(Def.LanYaoShi);
+        this.ResetItemNumber(Def.HuangYaoShi);
     }
 
     /// <summary>
@@ -148,14 +148,14 @@ public class ItemManager : MonoBehaviour
                     int maxHP = MonoSingleton<UserManager>.Instance.GetMaxHealth();
                     // Heals a quarter of max health, rounded, e.g. max 150 gives 38 (37.5 rounds
                     // to the even neighbour).
-                    int up = Mathf.RoundToInt((float)maxHP * 0.25f);
+                    int up = Mathf.RoundToInt(maxHP * 0.25f);
                     MonoSingleton<UserManager>.Instance.UpdateHealth(up);
                 }
                 break;
             case "ZhongHongYaoShui":
                 {
                     int maxHP = MonoSingleton<UserManager>.Instance.GetMaxHealth();
-                    int up = Mathf.RoundToInt((float)maxHP * 0.5f);
+                    int up = Mathf.RoundToInt(maxHP * 0.5f);
                     MonoSingleton<UserManager>.Instance.UpdateHealth(up);
                 }
 

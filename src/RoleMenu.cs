@@ -526,11 +526,11 @@ public class RoleMenu : UIMenu {
 		}
 		
 		List<StringPairInt> inBagSpis = userMgr.profile.equipmentsInBag;
-		StringPairInt t = null;
+		StringPairInt inBagSpi = null;
 		int inBagSpisCount = inBagSpis.Count;
 		for (int i = 0; i < inBagSpisCount; i++) {
-			t = inBagSpis[i];
-			if (!StringPairInt.IsNullOrEmpty(t)) {
+			inBagSpi = inBagSpis[i];
+			if (!StringPairInt.IsNullOrEmpty(inBagSpi)) {
 				eib = new EquipInBag();
 				eib.isEquiped = false;
 				// inBagIndex is the position in profile.equipmentsInBag, including skipped empty
@@ -740,7 +740,7 @@ public class RoleMenu : UIMenu {
         {
             // Writing the key here, before the steps finish, records that this screen was reached
             // even if the player leaves partway through.
-            PlayerPrefs.SetInt("MtwyTutorialKey", 3);
+            PlayerPrefs.SetInt("MtwyTutorialKey", Def.TutorialEnd);
             tutorial0.SetActive(false);
             tutorial1.SetActive(true);
 
@@ -845,23 +845,23 @@ public class RoleMenu : UIMenu {
 			equipmentTip.Open(false);
 		};
 
-		StringPairInt t = null;
+		StringPairInt unequipped = null;
 		if (selected == uiHead.gameObject) {
 			// Head is the only slot whose change is followed by a health rescale, so the head is
 			// taken to affect max health. The fill ratio is read before unequipping and reapplied
 			// to the new maximum. For example, 0.5 of the old max with a new max of 300 gives 150.
 			float hpAmount = userMgr.GetHealthAmount(previewIndex);
-			t = userMgr.UnEquipHead(previewIndex);
+			unequipped = userMgr.UnEquipHead(previewIndex);
 			userMgr.SetHealth(previewIndex, Mathf.RoundToInt(hpAmount * userMgr.GetMaxHealth(previewIndex)));
 		} else if (selected == uiWeapon.gameObject) {
-			t = userMgr.UnEquipWeapon(previewIndex);
+			unequipped = userMgr.UnEquipWeapon(previewIndex);
 		} else if (selected == uiCuirass.gameObject) {
-			t = userMgr.UnEquipCuirass(previewIndex);
+			unequipped = userMgr.UnEquipCuirass(previewIndex);
 		} else {
 			Debug.LogError("233");
 		}
 
-		Equipment e = userMgr.GetEquipmentInDB(t.key);
+		Equipment e = userMgr.GetEquipmentInDB(unequipped.key);
 		// The sell value is 60% of the buy price, rounded down. For example, buy 105 gives 63
 		// gold. This must match the figure shown in the confirm dialog.
 		userMgr.UpdateGlod(Mathf.FloorToInt(e.buy * 0.6f));
@@ -878,21 +878,21 @@ public class RoleMenu : UIMenu {
 		equipmentTip.Open(false);
 		OnResume();
 		
-		StringPairInt t = null;
+		StringPairInt unequipped = null;
 		if (selected == uiHead.gameObject) {
 			float hpAmount = userMgr.GetHealthAmount(previewIndex);
-			t = userMgr.UnEquipHead(previewIndex);
+			unequipped = userMgr.UnEquipHead(previewIndex);
 			userMgr.SetHealth(previewIndex, Mathf.RoundToInt(hpAmount * userMgr.GetMaxHealth(previewIndex)));
 		} else if (selected == uiWeapon.gameObject) {
-			t = userMgr.UnEquipWeapon(previewIndex);
+			unequipped = userMgr.UnEquipWeapon(previewIndex);
 		} else if (selected == uiCuirass.gameObject) {
-			t = userMgr.UnEquipCuirass(previewIndex);
+			unequipped = userMgr.UnEquipCuirass(previewIndex);
 		} else {
 			Debug.LogError("233");
 		}
 		// Unequipping moves the piece into the bag. Selling skips this step, and the piece is
 		// gone.
-		userMgr.PutInBag(t);
+		userMgr.PutInBag(unequipped);
 
 		UpdateUIEquipmentsInRole();
 		UpdateUIEquipmentsInBag();

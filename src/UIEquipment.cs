@@ -40,7 +40,7 @@ public class UIEquipment : MonoBehaviour {
 		widget.height = size;
 		var collider = GetComponent<BoxCollider>();
 		if(collider != null)
-			collider.size = new Vector3((float)size, (float)size, 0f);
+			collider.size = new Vector3(size, size, 0f);
 	}
 
 	/// <summary>

@@ -196,7 +196,7 @@ public class UIRoleStatus : MonoBehaviour {
 					GlobalManager.Instance.guiFader.Fade(true, 0.3f, delegate {
 						// Reset reloads classic mode at map 7 and asks the loader to delete the
 						// saved classic data first.
-						GlobalManager.mapIndex = 7;
+						GlobalManager.mapIndex = UILoading.ClassicPart;
 						UILoading.deleteClassicData = true;
 						UILoading.LoadLevel(SceneType.ClassicMode);
 					});
