@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Main in-map menu. It shows hero stats and potions, switches map and battle music, and loads the
+/// Main in-map menu. It shows hero stats and keys, switches map and battle music, and loads the
 /// mission and shop panels from asset bundles the first time they are opened.
 /// </summary>
 public class BaseMenu : UIMenu
@@ -432,7 +432,7 @@ public class BaseMenu : UIMenu
     /// The BGM AudioSource is cached on first find. If no object tagged "BGM" exists, the lookup is
     /// repeated on every call.
     /// </summary>
-    static void GetASD()
+    static void GetAudioSource()
     {
         if (audioSource == null)
         {
@@ -446,7 +446,7 @@ public class BaseMenu : UIMenu
 
     public static void PlayBGMInMap()
     {
-        GetASD();
+        GetAudioSource();
         if (audioSource != null)
         {
             audioSource.clip = GlobalManager.loadToPlay.mapBGM;
@@ -461,7 +461,7 @@ public class BaseMenu : UIMenu
 
     public static void PlayBattleBGM()
     {
-        GetASD();
+        GetAudioSource();
         if (audioSource != null)
         {
             audioSource.clip = _battleBGM;
@@ -487,14 +487,14 @@ public class BaseMenu : UIMenu
         UpdateRolePanel();
     }
 
-    public void SetBtnsActive(bool ac)
+    public void SetBtnsActive(bool active)
     {
-        btnRoot.SetActive(ac);
+        btnRoot.SetActive(active);
         if (pnlAboveMapRole != null)
         {
             // The panel above the map role sorts at 0 while the buttons show and at -1 while they
             // are hidden.
-            pnlAboveMapRole.sortingOrder = ac ? 0 : -1;
+            pnlAboveMapRole.sortingOrder = active ? 0 : -1;
         }
     }
 
@@ -571,20 +571,20 @@ public class BaseMenu : UIMenu
         int exp = uMgr.GetExp();
         int expInDB = uMgr.GetExpInDB();
 
-        // Item ids 1, 2 and 3 are the small, medium and large bottles. Passing 0 reads the count
+        // Item ids 1, 2 and 3 are the blue, yellow and red keys. Passing 0 reads the count
         // without changing it.
-        int smallBottle = uMgr.itemMgr.UpdateItemNumber(1, 0);
-        int mediumBottle = uMgr.itemMgr.UpdateItemNumber(2, 0);
-        int largeBottle = uMgr.itemMgr.UpdateItemNumber(3, 0);
+        int blueKeys = uMgr.itemMgr.UpdateItemNumber(Def.LanYaoShi, 0);
+        int yellowKeys = uMgr.itemMgr.UpdateItemNumber(Def.HuangYaoShi, 0);
+        int redKeys = uMgr.itemMgr.UpdateItemNumber(Def.HongYaoShi, 0);
 
         labLevel.text = "Lv " + lv;
         labHealth.text = curHealth + "/" + maxHealth;
         labDamage.text = damage.ToString();
         labDefence.text = defence.ToString();
         
-        labBlue.text = smallBottle.ToString();
-        labYellow.text = mediumBottle.ToString();
-        labRed.text = largeBottle.ToString();
+        labBlue.text = blueKeys.ToString();
+        labYellow.text = yellowKeys.ToString();
+        labRed.text = redKeys.ToString();
 
         // No clamp is applied here. A maxHealth of 0 makes the float division yield NaN or
         // Infinity.

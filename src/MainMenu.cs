@@ -294,10 +294,10 @@ public class MainMenu : UIMenu {
 		OnPause();
 		// Owning three or more roles grants one achievement, exactly two grants the other, and one
 		// role grants none.
-		int ct = UserManager.Instance.GetRoleOwnNumber();
-		if(ct > 2){
+		int roleCount = UserManager.Instance.GetRoleOwnNumber();
+		if(roleCount > 2){
 			UserManager.Instance.GetAchievement(AchievementType.nomorealone);
-		}else if(ct > 1){
+		}else if(roleCount > 1){
 			UserManager.Instance.GetAchievement(AchievementType.fighttogether);
 		}
 	}
@@ -345,7 +345,7 @@ public class MainMenu : UIMenu {
 			LoadToPlayLv();
 		};
 		UIEventListener.Get(btnJDMS).onClick = delegate {
-			GlobalManager.Instance.SetMapPart(7);
+			GlobalManager.Instance.SetMapPart(UILoading.ClassicPart);
 			OnPause();
 			LoadToPlayLv();
 		};
@@ -531,11 +531,11 @@ public class MainMenu : UIMenu {
 		int tutorialState = PlayerPrefs.GetInt("MtwyTutorialKey");
 
 		switch (tutorialState) {
-		case 0:
-		case 1:
+		case Def.EnterStage:
+		case Def.EnterBattle:
 			enterStageTip.SetActive(true);
 			break;
-		case 2:
+		case Def.OpenRoleMenu:
 			openRoleMenuTip.SetActive(true);
 			break;
 		default:

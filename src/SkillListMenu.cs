@@ -12,7 +12,7 @@ public class SkillListMenu : MonoBehaviour {
 
 	RoleMenu roleMenu;
 	
-	List<SkillListItem> list = new List<SkillListItem> ();
+	List<SkillListItem> items = new List<SkillListItem> ();
 
 	SkillTip skTip;
 
@@ -115,13 +115,13 @@ public class SkillListMenu : MonoBehaviour {
 
 		this.inactiveAdditionBtn.Clear ();
 		
-		SkillListItem slt = null;
+		SkillListItem item = null;
 		// Rows are removed back to front so RemoveAt does not shift indices still to visit.
-		for (int i = this.list.Count - 1; i >= 0; i--) {
-			slt = this.list[i];
-			this.list.RemoveAt(i);
+		for (int i = this.items.Count - 1; i >= 0; i--) {
+			item = this.items[i];
+			this.items.RemoveAt(i);
 			
-			Destroy(slt.gameObject);
+			Destroy(item.gameObject);
 		}
 		
 		RoleProfile roleProfile = MonoSingleton<UserManager>.Instance.GetRoleProfile (roleMenu.previewIndex);
@@ -149,14 +149,14 @@ public class SkillListMenu : MonoBehaviour {
 			
 			// Level 100 or more counts as maxed; below that the row shows the cost of reaching the
 			// next level.
-			if(userSkillLvList[i].val >= 100){
+			if(userSkillLvList[i].val >= Def.MaxSkillLevel){
 				c.SetUpState(true);
 			}else{
 				c.SetUpGlod(skd.PayForLvUp(userSkillLvList[i].val + 1, false));
 				c.SetUpLvInfo(userSkillLvList[i].val);
 			}
 			
-			this.list.Add (c);
+			this.items.Add (c);
 			
 			this.icons.Add(c.spIcon.gameObject);
 			// spIcons is never cleared here, unlike the other lists, so it grows with each
@@ -209,22 +209,22 @@ public class SkillListMenu : MonoBehaviour {
 			return;
 		}
 		
-		RoleAnimInRoom ritr = FindObjectOfType<RoleAnimInRoom>();
-		if(ritr != null){
+		RoleAnimInRoom roleAnim = FindObjectOfType<RoleAnimInRoom>();
+		if(roleAnim != null){
 			int localIndex = icons.IndexOf(go);
 			if(localIndex >= 0){
 				// playingAnim blocks further icon clicks until the room reports the skill
 				// finished.
 				this.playingAnim = true;
-				ritr.onSkillFinished = ()=>{
+				roleAnim.onSkillFinished = ()=>{
 					this.playingAnim = false;
 				};
-				ritr.PlaySkill(localIndex);
+				roleAnim.PlaySkill(localIndex);
 				
 				// For previewIndex 2 the first skill also spawns a buff effect that is destroyed
 				// after 0.8 seconds.
 				if(localIndex == 0 && this.roleMenu.previewIndex == 2){
-					Destroy (NGUITools.AddChild(ritr.gameObject, this.buffPrefab), 0.8f);
+					Destroy (NGUITools.AddChild(roleAnim.gameObject, this.buffPrefab), 0.8f);
 				}
 			}else{
 				Debug.LogWarning(233);
@@ -266,24 +266,24 @@ public class SkillListMenu : MonoBehaviour {
 		// The cost of reaching the next level, as the row shows it; after the level-up the row shows
 		// the cost of the one after, e.g. at level 9 it charges PayForLvUp(10) and then shows
 		// PayForLvUp(11).
-		int pg = skd.PayForLvUp (p.val + 1, false);
+		int cost = skd.PayForLvUp (p.val + 1, false);
 		
-		int cug = MonoSingleton<UserManager>.Instance.UpdateGlod(0);
+		int curGlod = MonoSingleton<UserManager>.Instance.UpdateGlod(0);
 		
-		SkillListItem si = this.list[localIndex];
+		SkillListItem item = this.items[localIndex];
 		
 		// Level-ups stop at 100: p.val must be 99 or less, so a skill at 99 can still rise to 100.
-		if (cug >= pg && p.val <= 99) {
-			MonoSingleton<UserManager>.Instance.UpdateGlod(-pg);
+		if (curGlod >= cost && p.val <= 99) {
+			MonoSingleton<UserManager>.Instance.UpdateGlod(-cost);
 			// p is the stored entry in the role's skill list, so incrementing it changes the
 			// profile directly.
 			p.val++;
 
 			this.tips[localIndex] = this.GetSkillInfo(skd, p.val);
-			pg = skd.PayForLvUp (p.val + 1, false);
+			cost = skd.PayForLvUp (p.val + 1, false);
 
-			si.SetUpLvInfo(p.val);
-			si.SetUpGlod(pg);
+			item.SetUpLvInfo(p.val);
+			item.SetUpGlod(cost);
 			MonoSingleton<UITipInPanel>.Instance.Add(Localization.Get("k616"), Color.yellow);
 			// Achievements fire only on exactly reaching 10, 50 or 100.
 			switch (p.val) {
@@ -298,8 +298,8 @@ public class SkillListMenu : MonoBehaviour {
 				break;
 			}
 			
-			if(p.val >= 100){
-				si.SetUpState(true);
+			if(p.val >= Def.MaxSkillLevel){
+				item.SetUpState(true);
 			}	
 		}else if(p.val > 99){
 			MonoSingleton<UITipInPanel>.Instance.Add(Localization.Get("k601"), Color.red);
@@ -318,7 +318,7 @@ public class SkillListMenu : MonoBehaviour {
 				return;
 			}
 			int localIndex = this.backgrounds.IndexOf(go);
-			this.skTip.Begin(this.list[localIndex].pivot, this.tips[localIndex]);
+			this.skTip.Begin(this.items[localIndex].pivot, this.tips[localIndex]);
 		}else{
 			if(!this.skTip.open){
 				return;

@@ -31,9 +31,9 @@ public class StageMenu : UIMenu {
 	
 	GenericTip genericTip;
 	
-	Dictionary<GameObject, int> dic = new Dictionary<GameObject, int>();
+	Dictionary<GameObject, int> levels = new Dictionary<GameObject, int>();
 
-	Dictionary<GameObject, BtnInfo> dic2 = new Dictionary<GameObject, BtnInfo>();
+	Dictionary<GameObject, BtnInfo> infos = new Dictionary<GameObject, BtnInfo>();
 	
 	protected override void OnAwake ()
 	{
@@ -41,15 +41,15 @@ public class StageMenu : UIMenu {
 		
 		this.genericTip = this.GetComponentInChildren<GenericTip> ();
 		
-		BtnInfo i = null;
+		BtnInfo info = null;
 		// Exactly six buttons are wired; btnInfos needs at least six entries and each button may
 		// appear only once, or Dictionary.Add throws.
 		for(int index=0;index<6;index++){
-			i = this.btnInfos[index];
-			this.dic.Add (i.btn.gameObject, i.level);
-			this.dic2.Add (i.btn.gameObject, i);
+			info = this.btnInfos[index];
+			this.levels.Add (info.btn.gameObject, info.level);
+			this.infos.Add (info.btn.gameObject, info);
 			
-			UIEventListener.Get(i.btn.gameObject).onClick = this.ToLoadLevel;
+			UIEventListener.Get(info.btn.gameObject).onClick = this.ToLoadLevel;
 		}
 		
 		UIEventListener.Get (this.btnBack).onClick = (go)=>{
@@ -106,7 +106,7 @@ public class StageMenu : UIMenu {
 			return;
 		}
 		
-		genericTip.SetType(Localization.Get(this.dic2[go].title), Localization.Get("k612"), GenericTip.TipType.CancelOrAccept);
+		genericTip.SetType(Localization.Get(this.infos[go].title), Localization.Get("k612"), GenericTip.TipType.CancelOrAccept);
 		
 		this.genericTip.onCancel = ()=>{
 			genericTip.Open(false).onCloseFinished = this.OnResume;
@@ -114,7 +114,7 @@ public class StageMenu : UIMenu {
 		
 		this.genericTip.onAccept = ()=>{
 			genericTip.Open(false).onCloseFinished = ()=>{
-				MonoSingleton<GlobalManager>.Instance.SetMapPart(this.dic[go]);
+				MonoSingleton<GlobalManager>.Instance.SetMapPart(this.levels[go]);
 				FindObjectOfType<MainMenu>().LoadToPlayLv();
 			};
 		};

@@ -49,13 +49,13 @@ public class UserManager : MonoSingleton<UserManager>
         RoleProfile rp = profile.roleList[index];
             
         if (!StringPairInt.IsNullOrEmpty(rp.head) && !StringPairInt.IsNullOrEmpty(rp.weapon) && !StringPairInt.IsNullOrEmpty(rp.cuirass)) {
-            Equipment e1 = equipMgr.GetEquipmentInDB(rp.head.key);
-            Equipment e2 = equipMgr.GetEquipmentInDB(rp.weapon.key);
-            Equipment e3 = equipMgr.GetEquipmentInDB(rp.cuirass.key);
-            if (e1 != null && e2 != null && e3 != null) {
-                EquipCombinationTypes tmp = e1.combination;
-                if (e2.combination == tmp && e3.combination == tmp)
-                    return tmp;
+            Equipment head = equipMgr.GetEquipmentInDB(rp.head.key);
+            Equipment weapon = equipMgr.GetEquipmentInDB(rp.weapon.key);
+            Equipment cuirass = equipMgr.GetEquipmentInDB(rp.cuirass.key);
+            if (head != null && weapon != null && cuirass != null) {
+                EquipCombinationTypes combination = head.combination;
+                if (weapon.combination == combination && cuirass.combination == combination)
+                    return combination;
             }
         }
         
@@ -92,21 +92,21 @@ public class UserManager : MonoSingleton<UserManager>
     /// </summary>
     public StringPairInt RemoveFromBag(StringPairInt spi)
     {
-        StringPairInt tmp = null;
+        StringPairInt removed = null;
         if (profile.equipmentsInBag.Contains(spi)) {
-            tmp = spi;
+            removed = spi;
             profile.equipmentsInBag.Remove(spi);         
         } else {
             Debug.LogError(233);
         }
-        return tmp;
+        return removed;
     }
     
     public StringPairInt RemoveFromBag(int index)
     {
-        StringPairInt tmp = profile.equipmentsInBag[index];
+        StringPairInt removed = profile.equipmentsInBag[index];
         profile.equipmentsInBag.RemoveAt(index);
-        return tmp;        
+        return removed;        
     }
     
     public Equipment GetEquipmentInDB(string key)
@@ -163,13 +163,13 @@ public class UserManager : MonoSingleton<UserManager>
     {
         RoleProfile rp = GetRoleProfile();
         List<StringPairInt> sl = rp.skillList;
-        int tmp = 1;
+        int maxLv = 1;
         for (int i=0, l=sl.Count; i<l; i++) {
-            if (sl[i].val > tmp) {
-                tmp = sl[i].val;
+            if (sl[i].val > maxLv) {
+                maxLv = sl[i].val;
             }
         }
-        return tmp;
+        return maxLv;
     }
     
     public Role GetMonsterInDB(string key)
@@ -232,25 +232,25 @@ public class UserManager : MonoSingleton<UserManager>
     public StringPairInt UnEquipHead(int index)
     {
         RoleProfile rp = GetRoleProfile(index);
-        StringPairInt tmp = rp.head;
+        StringPairInt head = rp.head;
         rp.head = null;
-        return tmp;
+        return head;
     }
     
     public StringPairInt UnEquipWeapon(int index)
     {
         RoleProfile rp = GetRoleProfile(index);
-        StringPairInt tmp = rp.weapon;
+        StringPairInt weapon = rp.weapon;
         rp.weapon = null;
-        return tmp;
+        return weapon;
     }
     
     public StringPairInt UnEquipCuirass(int index)
     {
         RoleProfile rp = GetRoleProfile(index);
-        StringPairInt tmp = rp.cuirass;
+        StringPairInt cuirass = rp.cuirass;
         rp.cuirass = null;
-        return tmp;
+        return cuirass;
     }
     
     public void EquipHead(int index, StringPairInt head)
@@ -336,9 +336,9 @@ public class UserManager : MonoSingleton<UserManager>
     public RoleProfile UpdateRoleDamageAndDefence(int index)
     {
         RoleProfile rp = GetRoleProfile(index);
-        RoleProfile irp = GetRoleProfileInDB(index);
+        RoleProfile rpInDB = GetRoleProfileInDB(index);
 
-        int sum = irp.damage;
+        int sum = rpInDB.damage;
         StringPairInt spi = rp.weapon;
         if (!StringPairInt.IsNullOrEmpty(spi)) {
             Equipment e = equipMgr.GetEquipmentInDB(spi.key);
@@ -351,7 +351,7 @@ public class UserManager : MonoSingleton<UserManager>
         rp.damage = sum;
 
         
-        sum = irp.defence;
+        sum = rpInDB.defence;
         spi = rp.cuirass;
         if (!StringPairInt.IsNullOrEmpty(spi)) {
             Equipment e = equipMgr.GetEquipmentInDB(spi.key);
@@ -368,8 +368,7 @@ public class UserManager : MonoSingleton<UserManager>
         rp.defence += rp.blue * 3;
         
         // add combination...
-        EquipCombinationTypes ect = GetEquipCombinationType(index);
-        switch (ect) {
+        switch (GetEquipCombinationType(index)) {
             case EquipCombinationTypes.Earth:
                 rp.defence += 500;
                 break;
@@ -432,7 +431,7 @@ public class UserManager : MonoSingleton<UserManager>
     /// </summary>
     public RoleProfile GetRoleProfileInDB(string key, int lv)
     {
-        RoleProfile role = null;
+        RoleProfile rp = null;
         int i = lv - 1;
         Role r = roleMgr.GetRole(key);
         if (r != null) {
@@ -441,9 +440,9 @@ public class UserManager : MonoSingleton<UserManager>
             if (i < 0 || i >= max) {
                 i = Mathf.Clamp(i, 0, 99);
             }    
-            role = rpList[i];
+            rp = rpList[i];
         }
-        return role;        
+        return rp;        
     }
     
     public int GetExpInDB()
@@ -488,8 +487,8 @@ public class UserManager : MonoSingleton<UserManager>
             
             // At level 100 the recursion goes on while experience covers the level-100 need, and
             // each pass subtracts it.
-            if (rp.level > 100) {
-                rp.level = 100;
+            if (rp.level > Def.MaxRoleLevelInStoryMode) {
+                rp.level = Def.MaxRoleLevelInStoryMode;
             }
             UpdateExp(index, 0);
         }
@@ -593,9 +592,9 @@ public class UserManager : MonoSingleton<UserManager>
     {
         if (!PlayerPrefs.HasKey("MtwyTutorialKey")) {
             if (profile.roleList[0].level > 1 || profile.lockingStates[1] > 0 || profile.lockingStates[2] > 0) {
-                PlayerPrefs.SetInt("MtwyTutorialKey", 3);
+                PlayerPrefs.SetInt("MtwyTutorialKey", Def.TutorialEnd);
             } else {
-                PlayerPrefs.SetInt("MtwyTutorialKey", 0);
+                PlayerPrefs.SetInt("MtwyTutorialKey", Def.EnterStage);
             }
         }
     }
@@ -632,13 +631,13 @@ public class UserManager : MonoSingleton<UserManager>
         System.Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
 
         // init profile:
-        string pp = string.Empty;
+        string path = string.Empty;
         UserProfile up = null;
         
-        pp = Paths.savePath + "Save/User/profile.unity3d";
+        path = Paths.savePath + "Save/User/profile.unity3d";
         // With no profile file this is a first run, and the default profile is written out at
         // once.
-        if (SaveOrLoad.Load<UserProfile>(pp, false, out up)) {
+        if (SaveOrLoad.Load<UserProfile>(path, false, out up)) {
             profile = up;
             
             AdjustTutorialState();
@@ -651,29 +650,29 @@ public class UserManager : MonoSingleton<UserManager>
             PlayerPrefs.SetInt("VersionKey13", 1);
             
             // create:
-            SaveOrLoad.Save(pp, profile);
+            SaveOrLoad.Save(path, profile);
 
             AdjustTutorialState();
         }
         
         // init own items:
-        pp = Paths.savePath + "Save/Items/own.unity3d";
-        List<ItemData> ids = null;
-        if (SaveOrLoad.Load<List<ItemData>>(pp, false, out ids)) {
-            itemMgr.itemOwn = ids;
+        path = Paths.savePath + "Save/Items/own.unity3d";
+        List<ItemData> items = null;
+        if (SaveOrLoad.Load<List<ItemData>>(path, false, out items)) {
+            itemMgr.itemOwn = items;
         } else {
             // create:
-            SaveOrLoad.Save(pp, itemMgr.itemOwn);
+            SaveOrLoad.Save(path, itemMgr.itemOwn);
         }
 
         // init user preferences:
-        pp = Paths.savePath + "Save/Preferences/user.unity3d";
+        path = Paths.savePath + "Save/Preferences/user.unity3d";
         UserPrefsData upd = null;
-        if (SaveOrLoad.Load<UserPrefsData>(pp, false, out upd)) {
+        if (SaveOrLoad.Load<UserPrefsData>(path, false, out upd)) {
             userPrefs.HashData(upd);
         } else {
             // create:
-            SaveOrLoad.Save(pp, userPrefs.GetData("user"));
+            SaveOrLoad.Save(path, userPrefs.GetData("user"));
         }
         
         // load mission datas...
