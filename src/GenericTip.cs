@@ -27,10 +27,10 @@ public class GenericTip : MonoSingleton<GenericTip>
 	/// <summary>
 	/// Sets the type.
 	/// </summary>
-	/// <param name="state">State.</param>
-	public virtual void SetType(string title, string body, TipType state)
+	/// <param name="type">Type.</param>
+	public virtual void SetType(string title, string body, TipType type)
 	{
-		switch (state)
+		switch (type)
 		{
 		case TipType.CancelOrAccept:
 			btnCancel.transform.localPosition = left;

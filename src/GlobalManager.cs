@@ -89,11 +89,11 @@ public class GlobalManager : MonoSingleton<GlobalManager> {
 	}
 
 	public DialogItem GetDialog(int id){
-		DialogItem lger = null;
+		DialogItem dialog = null;
 		for(int i=0, imax=allDialogs.Count; i<imax; ++i){
-			lger = allDialogs[i];
-			if(lger.id == id)
-				return lger;
+			dialog = allDialogs[i];
+			if(dialog.id == id)
+				return dialog;
 		}
 		return null; 
 	}

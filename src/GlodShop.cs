@@ -103,20 +103,20 @@ public class GlodShop : UIMenu
 	/// </summary>
 	private void ForceOpenDiamondShop(GameObject go)
 	{
-		BaseMenu bm = FindObjectOfType<BaseMenu>();
+		BaseMenu baseMenu = FindObjectOfType<BaseMenu>();
 		// 1. Go to the shop menu which in main menu.
-		if (bm != null)
+		if (baseMenu != null)
 		{
-			bm.ForceToDiamondShopMenu();
+			baseMenu.ForceToDiamondShopMenu();
 		}
 		// 2. Go to the shop menu which in game menu.
 		else
 		{
-			MainMenu m = FindObjectOfType<MainMenu>();
+			MainMenu mainMenu = FindObjectOfType<MainMenu>();
 
-			if (m != null)
+			if (mainMenu != null)
 			{
-				m.ForceToDiamondShopMenu();
+				mainMenu.ForceToDiamondShopMenu();
 			}
 			else
 			{

@@ -19,10 +19,10 @@ public class PlayGameHandler : MonoBehaviour
 	public static PlayGameHandler GetInstance {
 		get {
 			if (mInstance == null) {
-				GameObject prefab = new GameObject();
-				prefab.name = "PlayGame";
-				mInstance = prefab.AddComponent<PlayGameHandler>();
-				DontDestroyOnLoad(prefab);
+				GameObject go = new GameObject();
+				go.name = "PlayGame";
+				mInstance = go.AddComponent<PlayGameHandler>();
+				DontDestroyOnLoad(go);
 			}
 			return mInstance;
 		}

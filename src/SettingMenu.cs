@@ -16,8 +16,8 @@ public class SettingMenu : UIMenu {
 		base.OnAwake ();
 		this.openState = OpenState.Closed;
 		
-		UIEventListener.Get(this.btnResetData).onClick = ClickResetData;
-		UIEventListener.Get (this.btnResetMLZT).onClick = ClickResetData2;
+		UIEventListener.Get(this.btnResetData).onClick = ClickResetClassicMode;
+		UIEventListener.Get (this.btnResetMLZT).onClick = ClickResetStoryMode;
 	}
 
 	protected override void OnOpen (){
@@ -40,7 +40,7 @@ public class SettingMenu : UIMenu {
 		}
 	}
 	
-	void ClickResetData2 (GameObject go)
+	void ClickResetStoryMode (GameObject go)
 	{
 		if(genericTip == null){
 			genericTip = this.GetComponent<GenericTip>();
@@ -102,7 +102,7 @@ public class SettingMenu : UIMenu {
 		genericTip.Open (true);
 	}
 	
-	void ClickResetData (GameObject go)
+	void ClickResetClassicMode (GameObject go)
 	{
 		if(genericTip == null){
 			genericTip = this.GetComponent<GenericTip>();

@@ -122,10 +122,10 @@ public class ShopMenu : UIMenu {
 	{
 		// BaseMenu is tried first, then MainMenu; in every case this shop closes afterwards, even
 		// when neither menu was found.
-		BaseMenu bMenu = FindObjectOfType<BaseMenu>();
+		BaseMenu baseMenu = FindObjectOfType<BaseMenu>();
 
-		if(bMenu != null){
-			bMenu.ForceToGoldShopMenu();
+		if(baseMenu != null){
+			baseMenu.ForceToGoldShopMenu();
 		}else{
 			MainMenu mainMenu = FindObjectOfType<MainMenu>();
 
@@ -140,10 +140,10 @@ public class ShopMenu : UIMenu {
 
 	private void ForceOpenDiamondShop(GameObject go)
 	{
-		BaseMenu bMenu = FindObjectOfType<BaseMenu>();
+		BaseMenu baseMenu = FindObjectOfType<BaseMenu>();
 		
-		if(bMenu != null){
-			bMenu.ForceToDiamondShopMenu();
+		if(baseMenu != null){
+			baseMenu.ForceToDiamondShopMenu();
 		}else{
 			MainMenu mainMenu = FindObjectOfType<MainMenu>();
 			

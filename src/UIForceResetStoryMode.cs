@@ -46,7 +46,7 @@ public class UIForceResetStoryMode : MonoSingleton<UIForceResetStoryMode>
 		// Parts 0-6 are the story stages; part 7 is classic mode, which keeps its save.
 		var parts = GlobalManager.Instance.mapInfoList;
 		var files = new System.Collections.Generic.List<string> { "Save/Missions/mission.unity3d", "Save/Preferences/user.unity3d" };
-		for (int i = 0; i < parts.Count && i < 7; i++)
+		for (int i = 0; i < parts.Count && i < UILoading.ClassicPart; i++)
 		{
 			files.Add("Save/" + parts[i].fileName + ".unity3d");
 		}
