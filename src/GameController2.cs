@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using AStar;
 using ClassicMode;
-using SimpleJson;
 /// <summary>
 /// Classic mode game controller.
 /// 
