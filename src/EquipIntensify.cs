@@ -122,12 +122,12 @@ public class EquipIntensify : UIMenu
 						s = Localization.Get("k593");
 					}
 
-					labCurrent.text = s + Equipment.CalculateHealth(spi.val, baseStat).ToString();
+					labCurrent.text = s + Equipment.CalculateStat(spi.val, baseStat).ToString();
 
 					// At level 10 no next level exists, so the next label stays "-".
 					if (spi.val < Def.MaxEquipmentLevel)
 					{
-						labNext.text = s + Equipment.CalculateHealth(spi.val + 1, baseStat).ToString();
+						labNext.text = s + Equipment.CalculateStat(spi.val + 1, baseStat).ToString();
 					}
 				}
 				else
@@ -176,11 +176,11 @@ public class EquipIntensify : UIMenu
 						s = Localization.Get("k593");
 					}
 
-					labCurrent.text = s + Equipment.CalculateHealth(spi.val, baseStat).ToString();
+					labCurrent.text = s + Equipment.CalculateStat(spi.val, baseStat).ToString();
 
 					if (spi.val < Def.MaxEquipmentLevel)
 					{
-						labNext.text = s + Equipment.CalculateHealth(spi.val + 1, baseStat).ToString();
+						labNext.text = s + Equipment.CalculateStat(spi.val + 1, baseStat).ToString();
 					}
 				}
 				else
@@ -311,13 +311,13 @@ public class EquipIntensify : UIMenu
 				lvUpInfo = string.Empty;
 				break;
 			case EquipmentType.Head:
-				lvUpInfo += Localization.Get("k594") + " " + Equipment.CalculateHealth(originSpi.val + 1, equip.health);
+				lvUpInfo += Localization.Get("k594") + " " + Equipment.CalculateStat(originSpi.val + 1, equip.health);
 				break;
 			case EquipmentType.Weapon:
-				lvUpInfo += Localization.Get("k592") + " " + Equipment.CalculateHealth(originSpi.val + 1, equip.damage);
+				lvUpInfo += Localization.Get("k592") + " " + Equipment.CalculateStat(originSpi.val + 1, equip.damage);
 				break;
 			case EquipmentType.Cuirass:
-				lvUpInfo += Localization.Get("k593") + " " + Equipment.CalculateHealth(originSpi.val + 1, equip.defence);
+				lvUpInfo += Localization.Get("k593") + " " + Equipment.CalculateStat(originSpi.val + 1, equip.defence);
 				break;
 			}
 
@@ -325,7 +325,7 @@ public class EquipIntensify : UIMenu
 			if (chooseDiamond)
 			{
 				// 2.1. Diamond计算
-				cost = Equipment.CalculatePay2(originSpi.val);
+				cost = Equipment.CalculateDiamondPay(originSpi.val);
 				// Short on diamonds: offer to leave this menu and jump to the diamond shop in
 				// whichever parent menu is loaded.
 				if (MonoSingleton<UserManager>.Instance.profile.diamond < cost)
@@ -469,7 +469,7 @@ public class EquipIntensify : UIMenu
 					// 3.1. Diamond Branch
 					if (chooseDiamond)
 					{
-						MonoSingleton<UserManager>.Instance.UpdateDiamond(-Equipment.CalculatePay2(originSpi.val));						
+						MonoSingleton<UserManager>.Instance.UpdateDiamond(-Equipment.CalculateDiamondPay(originSpi.val));						
 
 						didUpgrade = true;
 						originSpi.val++;

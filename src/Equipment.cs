@@ -40,7 +40,7 @@ public class Equipment : MonoBehaviour {
 		return Mathf.FloorToInt((wantLv - 1) * buy * 1.1f);
 	}
 
-	public static int CalculatePay2(int curLv){
+	public static int CalculateDiamondPay(int curLv){
 		return 10 * curLv;
 	}
 
@@ -48,9 +48,9 @@ public class Equipment : MonoBehaviour {
 	/// Level 1 keeps the base stat; from level 2 it is floor((lv-1)*base*1.2), so level 2 of 10
 	/// gives 12 and level 3 gives 24.
 	/// </summary>
-	public static int CalculateHealth(int lv, int baseHealth){
+	public static int CalculateStat(int lv, int baseStat){
 		if(lv == 1)
-			return baseHealth;
-		return  Mathf.FloorToInt((lv - 1) * baseHealth * 1.2f);
+			return baseStat;
+		return  Mathf.FloorToInt((lv - 1) * baseStat * 1.2f);
 	}
 }

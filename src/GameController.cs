@@ -602,7 +602,7 @@ public class GameController : MonoSingleton<GameController>
                               MonoSingleton<UserManager>.Instance.UpdateDiamond(-needToPay);
                               MonoSingleton<GenericTip>.Instance.Open(false).onCloseFinished = () =>
                               {
-                                npcProfile.ProccessMissionEndEventEvents(wantTo);
+                                npcProfile.ProcessMissionEnd(wantTo);
                                 enabled = true;
                                 baseMenu.SetBtnsActive(true);
                               };
@@ -639,7 +639,7 @@ public class GameController : MonoSingleton<GameController>
                       {
                         MonoSingleton<DialogBox>.Instance.onDialogFinished = () =>
                         {
-                          npcProfile.ProccessMissionEndEventEvents(wantTo);
+                          npcProfile.ProcessMissionEnd(wantTo);
                           baseMenu.SetBtnsActive(true);
                           enabled = true;
                         };

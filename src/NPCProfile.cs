@@ -37,7 +37,7 @@ public class NPCProfile : Profile
 	/// The NPC's mission is done: it becomes finished (its award waits in the mission menu), its
 	/// counter is set to the needed value, and the NPC leaves the map.
 	/// </summary>
-	public void ProccessMissionEndEventEvents(NodeData nd)
+	public void ProcessMissionEnd(NodeData nd)
 	{
 		Mission mission = MissionManager.Instance.GetMission(missionId);
 		if (mission != null && mission.state < 3)

@@ -42,14 +42,14 @@ public class UIEquipmentTip : UIBehaviour {
 				case EquipmentType.Unknown:
 					break;
 				case EquipmentType.Head:
-					// All three stats are scaled with CalculateHealth, using the level in spi.val.
-					labInfo.text += Localization.Get("k594") + Equipment.CalculateHealth(spi.val, e.health);
+					// All three stats are scaled with CalculateStat, using the level in spi.val.
+					labInfo.text += Localization.Get("k594") + Equipment.CalculateStat(spi.val, e.health);
 					break;
 				case EquipmentType.Weapon:
-					labInfo.text +=  Localization.Get("k592") + Equipment.CalculateHealth(spi.val, e.damage);
+					labInfo.text +=  Localization.Get("k592") + Equipment.CalculateStat(spi.val, e.damage);
 					break;
 				case EquipmentType.Cuirass:
-					labInfo.text +=  Localization.Get("k593") + Equipment.CalculateHealth(spi.val, e.defence);
+					labInfo.text +=  Localization.Get("k593") + Equipment.CalculateStat(spi.val, e.defence);
 					break;
 			}
 			description.text =  Localization.Get(e.descKey);

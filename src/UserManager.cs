@@ -343,7 +343,7 @@ public class UserManager : MonoSingleton<UserManager>
         if (!StringPairInt.IsNullOrEmpty(spi)) {
             Equipment e = equipMgr.GetEquipmentInDB(spi.key);
             if (e != null) {
-                sum += Equipment.CalculateHealth(spi.val, e.damage);
+                sum += Equipment.CalculateStat(spi.val, e.damage);
             } else {
                 Debug.LogWarning("[Error] not find cuirass weapon in database, role id = " + index + ", equip key = " + spi.key);
             }
@@ -356,7 +356,7 @@ public class UserManager : MonoSingleton<UserManager>
         if (!StringPairInt.IsNullOrEmpty(spi)) {
             Equipment e = equipMgr.GetEquipmentInDB(spi.key);
             if (e != null) {
-                sum += Equipment.CalculateHealth(spi.val, e.defence);
+                sum += Equipment.CalculateStat(spi.val, e.defence);
             } else {
                 Debug.LogWarning("[Error] not find cuirass equip in database, role id = " + index + ", equip key = " + spi.key);
             }
@@ -576,7 +576,7 @@ public class UserManager : MonoSingleton<UserManager>
         if (!StringPairInt.IsNullOrEmpty(spi)) {
             Equipment e = equipMgr.GetEquipmentInDB(spi.key);
             if (e != null) {
-                health += Equipment.CalculateHealth(spi.val, e.health);
+                health += Equipment.CalculateStat(spi.val, e.health);
             } else {
                 Debug.LogWarning("[Error] not find equip, spi.key = " + spi.key);
             }

@@ -52,12 +52,12 @@ public class FoundationTests
 	[Fact]
 	public void EquipmentStatAndPriceFormulas()
 	{
-		Assert.Equal(10, Equipment.CalculateHealth(1, 10));
-		Assert.Equal(12, Equipment.CalculateHealth(2, 10));
-		Assert.Equal(24, Equipment.CalculateHealth(3, 10));
+		Assert.Equal(10, Equipment.CalculateStat(1, 10));
+		Assert.Equal(12, Equipment.CalculateStat(2, 10));
+		Assert.Equal(24, Equipment.CalculateStat(3, 10));
 		Assert.Equal(0, Equipment.CalculatePay(1, 50));
 		Assert.Equal(110, Equipment.CalculatePay(3, 50));
-		Assert.Equal(30, Equipment.CalculatePay2(3));
+		Assert.Equal(30, Equipment.CalculateDiamondPay(3));
 	}
 
 	[Fact]
